@@ -8,12 +8,12 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
     /// the property modification in the revision control system.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
-    sealed class OPVValueChange : Attribute
+    sealed class OPVValueChangeAttribute : Attribute
     {
         /// <summary>
         /// Initializes a new instance of the OPVValueChange class.
         /// </summary>
-        internal OPVValueChange() { }
+        internal OPVValueChangeAttribute() { }
     }
 
     /// <summary>
