@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using NationalInstruments.VeriStand.Data;
 using System.Globalization;
 using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
-using NationalInstruments.VeriStand.VMWrapper;
 
 namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using NationalInstruments.VeriStand.Data;
 using NationalInstruments.VeriStand.Internal;
-using NationalInstruments.VeriStand.SystemDefinitionApi;
 using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 using System.Xml.Serialization;
 

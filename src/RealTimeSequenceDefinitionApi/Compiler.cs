@@ -408,12 +408,13 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             int i = 0;
             foreach (var seqInfo in this.SequenceIndex)
             {
-                // i is never advanced, so only a range starting at zero is tested.
+                // Each sequence's instances follow the previous sequence's.
                 if (dataspaceId >= i && dataspaceId < i + seqInfo.CloneCount)
                 {
                     filePath = seqInfo.Sequence.FilePath;
                     return;
                 }
+                i += (int)seqInfo.CloneCount;
             }
 
             filePath = null;
@@ -426,9 +427,11 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             {
                 if (seqInfo.Sequence.FilePath == filePath)
                 {
-                    // When the name is absent TryGetValue sets variableId to 0, not -1;
-                    // VariableMap is null unless debug info was built.
-                    seqInfo.VariableMap.TryGetValue(variableName, out variableId);
+                    // An unknown name, or no debug info, gives -1.
+                    if (seqInfo.VariableMap == null || !seqInfo.VariableMap.TryGetValue(variableName, out variableId))
+                    {
+                        variableId = -1;
+                    }
                     return;
                 }
             }

@@ -920,7 +920,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                                     DataValueArray expressionDVA = expressionType as DataValueArray;
                                     if (paramDVA.ChildType != expressionDVA.ChildType)
                                     {
-                                        compiler.ReportEvent(CompilationEvent.ArrayParameterTypeMismatch(arg, expressionDVA.ChildType, paramDVA.ChildType));
+                                        compiler.ReportEvent(CompilationEvent.ArrayParameterTypeMismatch(arg, paramDVA.ChildType, expressionDVA.ChildType));
                                         continue;
                                     }
                                 }
@@ -2671,7 +2671,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         {
             // The subscription is made once per instance, from each constructor. A constructor
             // that skipped this would not pick up replaced operands.
-            Children.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OperandChanged);
+            ((System.Collections.Specialized.INotifyCollectionChanged)Children).CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OperandChanged);
         }
 
         /// <summary>

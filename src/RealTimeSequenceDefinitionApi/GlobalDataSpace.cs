@@ -1,275 +1,172 @@
-using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using System.Linq;
-using NationalInstruments.VeriStand.Data;
-
 namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 {
-    /// <summary>
-    /// Dataspace objects to store all the global variables.
-    /// </summary>
-    internal class GlobalDataSpace
-    {
-        #region Class Variables
+	using NationalInstruments.VeriStand.Data;
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
 
-        // A list of DataSpaces, indexed by offset.
-        private readonly Dictionary<long, DataSpace> dataSpaces;
+	#region GlobalDataSpace
 
-        // A list of DefaultVariableValues, indexed by offset.
-        private readonly Dictionary<long, Dictionary<string, DataValue>> defaultVariableValues;
+	/// <summary>
+	/// Maps a sequence id to its variable storage area. The Count-based range checks below assume
+	/// the ids are contiguous from zero.
+	/// </summary>
+	internal class GlobalDataSpace
+	{
+		internal Dictionary<long, DataSpace> DataSpaces;
 
-        #endregion
+		internal GlobalDataSpace()
+		{
+			DataSpaces = new Dictionary<long, DataSpace>();
 
-        #region Constructors
+		}
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="GlobalDataSpace"/> class.
-        /// </summary>
-        internal GlobalDataSpace()
-        {
-            dataSpaces = new Dictionary<long, DataSpace>();
-            defaultVariableValues = new Dictionary<long, Dictionary<string, DataValue>>();
-        }
+		internal void AddDataSpace(long sequenceId, ReturnDeclaration returnType)
+		{
+			// One data space per sequence id; a second add for the same id throws.
+			if (DataSpaces.ContainsKey(sequenceId))
+				throw new InvalidOperationException("Attempted to create duplicate dataspace");
 
-        #endregion
+			DataSpaces.Add(sequenceId, new DataSpace(returnType));
+		}
 
-        #region Properties
+		internal long CreateVariable(long sequenceId, DataType type, string name, long size, long flags, DataValue defaultvalue)
+		{
+			// Accepts any id below Count, which matches the dictionary keys only while the ids are
+			// 0..Count-1.
+			if (DataSpaces.Count > sequenceId)
+				return DataSpaces[sequenceId].CreateVariable(type, name, size, flags, defaultvalue);
+			else
+				throw new ArgumentOutOfRangeException("sequenceId", "Attempted to create variable in non-existent dataspace");
+		}
 
-        /// <summary>
-        /// Gets the individual dataspaces.
-        /// </summary>
-        internal Dictionary<long, DataSpace> DataSpaces
-        {
-            // Returns a shallow copy, so callers can enumerate or look up without holding the
-            // lock, but the DataSpace objects themselves are shared.
-            get { return new Dictionary<long, DataSpace>(dataSpaces); }
-        }
+		internal long CreateEuChannelVariable(long sequenceId, DataType type, string name, long size, long flags, long dataIndex, long faultIndex)
+		{
+			if(DataSpaces.Count > sequenceId)
+				return DataSpaces[sequenceId].CreateEuChannelVariable(type, name, size, flags, dataIndex, faultIndex);
+			else
+				throw new ArgumentOutOfRangeException("sequenceId", "Attempted to create variable in non-existent dataspace");
+		}
 
-        /// <summary>
-        /// Gets the total size of the dataspace.
-        /// </summary>
-        internal long TotalSize
-        {
-            get
-            {
-                lock (dataSpaces)
-                {
-                    // Sum over every dataspace, including ones created for sequences whose code
-                    // never ran; zero when no dataspace was added.
-                    return dataSpaces.Sum(kvp => kvp.Value.TotalSize);
-                }
-            }
-        }
-        #endregion
+		internal long RequestExistingVariable(long sequenceId, string name, out DataSpaceIndexEntry info)
+		{
+			if (DataSpaces.Count > sequenceId)
+				return DataSpaces[sequenceId].RequestExistingVariable(name, out info);
+			else
+				throw new ArgumentException("Attempted to access variable in non-existent dataspace", "sequenceId");
+		}
 
-        #region Methods
+		internal long RequestTempVariable(out string name, long dataspace, DataType type, long size, long flags, DataValue defaultvalue)
+		{
+			if (DataSpaces.Count > dataspace)
+				return DataSpaces[dataspace].RequestTempVariable(out name, type, size, flags, defaultvalue);
+			else
+				throw new ArgumentException("Attempted to create temporary variable in non-existent dataspace", "dataspace");
+		}
 
-        /// <summary>
-        /// Returns a string that represents the current object.
-        /// </summary>
-        /// <returns>
-        /// A string that represents the current object.
-        /// </returns>
-        public override string ToString()
-        {
-            var result = string.Empty;
+		/// <inheritdoc />
+		public override string ToString()
+		{
+			string description = string.Empty;
+			description += "\r\nDataSpaces:\r\n";
 
-            lock (dataSpaces)
-            {
-                foreach (var dataSpace in dataSpaces.Values)
-                {
-                    // Concatenates in dictionary enumeration order, which matches insertion order
-                    // only while no entry has been removed.
-                    result += dataSpace;
-                }
-            }
+			// Indexes by position as if by key, so it relies on the same contiguous ids.
+			for (int i = 0; i < DataSpaces.Count; i++)
+			{
+				description += "DataSpace " + i + "\r\n" + DataSpaces[i] + "\r\n";
+			}
 
-            return result;
-        }
+			return description;
+		}
 
-        /// <summary>
-        /// Finds all dataspaces in the index associated with filePath.
-        /// </summary>
-        /// <param name="filePath">Path for subsequence associated with dataspaces.</param>
-        /// <returns>List of dataspace objects associated with the given filePath.</returns>
-        internal List<DataSpace> FindDataspaces(string filePath)
-        {
-            var result = new List<DataSpace>();
-            lock (dataSpaces)
-            {
-                foreach (var dataspace in dataSpaces.Values)
-                {
-                    if (dataspace.FilePath == filePath)
-                    {
-                        result.Add(dataspace);
-                    }
-                }
-            }
+		private static string GetBorderString(int numberOfElements)
+		{
+			string res = "+";
+			for (int i = 0; i < numberOfElements; i++)
+			{
+				res += "----+";
+			}
 
-            return result;
-        }
+			res += "\r\n";
+			return res;
+		}
 
-        /// <summary>
-        /// Each id gets exactly one dataspace and one default-value table; a repeated id throws
-        /// from Dictionary.Add before either is stored, because the dataspace add comes first.
-        /// </summary>
-        internal void AddDataSpace(long id, List<DataSpaceIndexEntry> returnType)
-        {
-            lock (dataSpaces)
-            {
-                dataSpaces.Add(id, new DataSpace(returnType));
-                defaultVariableValues.Add(id, new Dictionary<string, DataValue>());
-            }
-        }
+		internal void GenerateDefaultsBinary(ref System.IO.Stream result)
+		{
+			for (int i = 0; i < DataSpaces.Count; i++)
+			{
+				// Data space 0 is written from a freshly constructed, empty DataSpace, not from
+				// the stored one, so its defaults never include variables added to it.
+				if (i == 0)
+				{
+					// use new DataSpace to construct the default for ds0
+					SerializeDataspace(new DataSpace(new ReturnDeclaration()), ref result);
+				}
+				else
+				{
+					SerializeDataspace(i, ref result);
+				}
+			}
+		}
 
-        internal long CreateVariable(long id, DataType type, string name, long size, long flags, DataValue defaultValue)
-        {
-            lock (dataSpaces)
-            {
-                // Default values are keyed by name, so a second variable with the same name in one
-                // dataspace throws here and nothing is added to the dataspace.
-                defaultVariableValues[id].Add(name, defaultValue);
+		internal void GenerateBinary(long[] DataspaceList, ref System.IO.Stream result)
+		{
+			// The count is written first so the reader knows how many data space blocks follow.
+			result.Write(DataspaceList.Length);
 
-                // Ordinary variables carry no channel indices, so data and fault index are both
-                // zero.
-                return dataSpaces[id].CreateVariable(new DataSpaceIndexEntry(type, name, size, flags, 0, 0));
-            }
-        }
+			foreach(long ds in DataspaceList)
+			{
+				int i = (int)ds;
+				SerializeDataspace(i, ref result);
+			}
+		}
 
-        /// <summary>
-        /// Channel variables get no entry in the default table, so GenerateDefaultsBinary leaves
-        /// their bytes zero.
-        /// </summary>
-        internal long CreateEuChannelVariable(long id, DataType type, string name, long size, long flags, long dataIndex, long faultIndex)
-        {
-            lock (dataSpaces)
-            {
-                return dataSpaces[id]
-                    .CreateVariable(new DataSpaceIndexEntry(type, name, size, flags, dataIndex, faultIndex));
-            }
-        }
+		internal static void SerializeDataspace(DataSpace ds, ref System.IO.Stream result)
+		{
+			// Layout: entry count, one record per entry (type, offset, size, flags, fault index),
+			// total data size, then the default value of each entry.
+			result.Write(ds.index.LongCount());
+			foreach (DataSpaceIndexEntry entry in ds.index)
+			{
+				result.Write((int)entry.type);
+				result.Write(entry.offset);
+				result.Write(entry.size);
+				result.Write((long)entry.flags);
+				result.Write(entry.faultIndex);
+			}
 
-        internal long RequestExistingVariable(long id, string name, out DataSpaceIndexEntry info)
-        {
-            lock (dataSpaces)
-            {
-                return dataSpaces[id].RequestExistingIndex(name, out info);
-            }
-        }
+			result.Write(ds.datasize);
 
-        /// <summary>
-        /// The default value is accepted but not recorded, so temp variables also start as zero
-        /// bytes in the defaults image.
-        /// </summary>
-        internal long RequestTempVariable(out string name, long id, DataType type, long size, long flags, DataValue defaultValue)
-        {
-            lock (dataSpaces)
-            {
-                return dataSpaces[id].RequestTempVariable(out name, type, size, flags);
-            }
-        }
+			foreach (DataSpaceIndexEntry entry in ds.index)
+			{
+				// Entries with flag bit 1 get a fixed 24-byte fill instead of their default value;
+				// ParameterDeclaration sets this bit for by-reference and array parameters.
+				if ((entry.flags & 1L) != 0L)
+				{
+					result.Write(new byte[] { 0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff },0,24);
+				}
+				else if ((entry.flags & 8192L) == 0L)
+				{
+					entry.defaultValue.CopyToStream(ref result);
+					// Pads each default value up to the next multiple of 8 bytes. For example, a
+					// size of 4 gives 4 padding bytes, while a size of 8 gives 8, which means no
+					// padding.
+					long padding = 8 - entry.defaultValue.Size % 8;
+					if (padding != 8)
+					{
+						byte[] paddingBytes = new byte[padding];
+						result.Write(paddingBytes, 0, paddingBytes.Length);
+					}
+				}
+			}
+		}
 
-        /// <summary>
-        /// Completes building the global dataspace and writes it to a stream for execution.
-        /// </summary>
-        /// <param name="sequenceParameterSpaceLocations">Topology analyzer parameter space locations.</param>
-        /// <param name="result">Stream being written to.</param>
-        internal void GenerateBinary(List<DataSpace> sequenceParameterSpaceLocations, ref Stream result)
-        {
-            lock (dataSpaces)
-            {
-                foreach (var dataSpace in dataSpaces.Values)
-                {
-                    // Parameter lists of every sequence sharing this file path are packed back to
-                    // back; for two sequences with parameter sizes 16 and 24, the offsets are 0
-                    // and 16.
-                    var tempOffset = 0L;
-                    foreach (DataSpace seqSpace in
-                        sequenceParameterSpaceLocations.Where(elem => elem.FilePath == dataSpace.FilePath))
-                    {
-                        dataSpace.MoveParameterlistsTo(tempOffset, seqSpace);
-                        tempOffset += seqSpace.ParameterSpaceSize;
-                    }
+		internal void SerializeDataspace(long dsId, ref System.IO.Stream result)
+		{
+			SerializeDataspace(DataSpaces[dsId],ref result);
+		}
+	}
 
-                    var instape = dataSpace.FileTable;
-                    // Each count and length is written as an 8-byte value by the StreamExtension
-                    // overload, keeping the stream 8-byte aligned for CompiledInstance.
-                    result.Write(instape.Length);
-                    foreach (var file in instape)
-                    {
-                        result.Write(file.Name.Length);
-                        // The byte count written next to the name is the character count, which
-                        // matches the bytes only when Encoding.Default maps each character to one
-                        // byte.
-                        var buffer = System.Text.Encoding.Default.GetBytes(file.Name);
-                        result.Write(buffer, 0, buffer.Length);
-                        result.Write(file.Offset);
-                    }
+	#endregion GlobalDataSpace
 
-                    // Write the static data
-                    result.Write(dataSpace.TotalSize);
-                    result.Write(dataSpace.StaticSize);
-                    result.Write(dataSpace.ConstantSize);
-                    result.Write(dataSpace.TempSize);
-
-                    // Write the variable indices
-                    var indices = dataSpace.StaticIndex;
-                    result.Write(indices.Length);
-                    foreach (var st in indices)
-                    {
-                        st.GenerateBinary(ref result);
-                    }
-                }
-            }
-        }
-
-        internal void GenerateDefaultsBinary(ref Stream result)
-        {
-            lock (dataSpaces)
-            {
-                foreach (var dataSpace in dataSpaces.Values)
-                {
-                    var backing = new byte[dataSpace.TotalSize];
-                    // Recovers the id by reference search, so this is a linear scan per dataspace;
-                    // it requires every dataspace instance to be stored under a single id.
-                    var defaultValues = defaultVariableValues[dataSpaces.First(kvp => kvp.Value == dataSpace).Key];
-
-                    foreach (var entry in dataSpace.StaticIndex)
-                    {
-                        DataValue data;
-                        if (defaultValues.TryGetValue(entry.Name, out data))
-                        {
-                            if (entry.Type != data.Type)
-                            {
-                                // A default whose type differs from its declared entry aborts the
-                                // whole defaults image instead of writing mismatched bytes.
-                                throw new VeriStandException(string.Format(CultureInfo.CurrentCulture, "Expected type '{0}', but instead found '{1}' when processing default value of variable named '{2}'", entry.Type, data.Type, entry.Name));
-                            }
-
-                            var datatype = (int)data.Type;
-                            // Type codes below 3 are treated as scalars and written Size times at
-                            // stride Size; any other code is written once at the entry offset.
-                            if (datatype < 3)
-                            {
-                                for (var j = 0; j < entry.Size; ++j)
-                                {
-                                    data.ConvertToBytes(backing, (int)(entry.Offset + (entry.Size * j)));
-                                }
-                            }
-                            else // array
-                            {
-                                data.ConvertToBytes(backing, (int)entry.Offset);
-                            }
-                        }
-                    }
-
-                    // The image is exactly TotalSize bytes per dataspace, so variables without a
-                    // default stay zero.
-                    result.Write(backing, 0, backing.Length);
-                }
-            }
-        }
-        #endregion
-    }
 }

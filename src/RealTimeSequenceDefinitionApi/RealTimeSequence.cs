@@ -528,7 +528,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             {
                 string subSequenceAlias = callToSub.Identifier; //there is the option to call a subsequence by name or alias
                                
-                if (aliasMappings.ContainsKey(subSequenceAlias) || compiler == null)
+                if (aliasMappings.ContainsKey(subSequenceAlias))
                 {
                     if (aliasMappings[subSequenceAlias].Count > 1 && compiler != null)
                     {

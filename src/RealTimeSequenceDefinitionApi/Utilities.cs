@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Antlr.Runtime;
+using NationalInstruments.VeriStand.Internal;
 using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.ExpressionParser;
 
 namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
@@ -14,6 +15,11 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
    /// </summary>
    public static class Utilities
    {
+      /// <summary>
+      /// The older file format versions that an upgrade step ships for; none yet.
+      /// </summary>
+      internal static readonly XMLVersionInfo[] MutationVersions = new XMLVersionInfo[0];
+
       internal const string SEQUENCE_EXTENSION = "nivsstimseq";
       internal const string VALID_FIRST_CHARACTER = "[_a-zA-Z]";
       internal const string VALID_AFTER_FIRST_CHARACTER = "[_a-zA-Z0-9]";
@@ -183,7 +189,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
          var aTokenSource = new ExpressionParserv3Lexer(new ANTLRStringStream(expression));
          var aTokenStream = new CommonTokenStream(aTokenSource);
          var tokenList = new List<KeyValuePair<string, string>>();
-         foreach (var token in aTokenStream.GetTokens())
+         aTokenStream.Fill();
+         foreach (var token in aTokenStream.GetTokens().Where(t => t.Type != CharStreamConstants.EndOfFile))
          {
             // The token type is used directly as an index into the parser's tokenNames table.
             tokenList.Add(new KeyValuePair<string, string>(token.Text, ExpressionParserv3Parser.tokenNames[token.Type]));

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Text;
 using NationalInstruments;
 using NationalInstruments.VeriStand;
-using NationalInstruments.VeriStand.ClientAPI;
 using NationalInstruments.VeriStand.Data;
 
 
@@ -96,7 +95,6 @@ internal class ExpressionParserv3Parser : Parser
 
         public ExpressionParserv3Parser(ITokenStream input, RecognizerSharedState state)
     		: base(input, state) {
-            InitializeCyclicDFAs();
 
         }
         
@@ -152,7 +150,7 @@ internal class ExpressionParserv3Parser : Parser
         {
             NoViableAltException nvae = e as NoViableAltException;
             int errorPosition = nvae.CharPositionInLine < 0 ? Input.Count : nvae.CharPositionInLine;
-            string input = nvae.CharPositionInLine < 0 ? string.Empty : Input.ToString().Substring(errorPosition);
+            string input = nvae.CharPositionInLine < 0 ? string.Empty : Input.ToString().Substring(Math.Min(errorPosition, Input.ToString().Length));
             errors.Add(string.Format(System.Globalization.CultureInfo.CurrentCulture, 
                 Properties.Resources.NoViableAltException, input, errorPosition + 1, Input));
         }
@@ -356,7 +354,7 @@ internal class ExpressionParserv3Parser : Parser
     	{
             // ExpressionParserv3.g:120:2: ( ( leftHandSide[null] assignmentOp )=> leftHandSide[expr] assignmentOp assignmentExpr[nc] | ( conditionalExpr[null] assignmentOp )=> conditionalExpr[expr] assignmentOp | conditionalExpr[expr] )
             int alt2 = 3;
-            alt2 = dfa2.Predict(input);
+            alt2 = synpred1_ExpressionParserv3() ? 1 : synpred2_ExpressionParserv3() ? 2 : 3;
             switch (alt2) 
             {
                 case 1 :
@@ -3901,288 +3899,6 @@ internal class ExpressionParserv3Parser : Parser
    	}
 
 
-   	protected DFA2 dfa2;
-	private void InitializeCyclicDFAs()
-	{
-    	this.dfa2 = new DFA2(this);
-	    this.dfa2.specialStateTransitionHandler = new DFA.SpecialStateTransitionHandler(DFA2_SpecialStateTransition);
-	}
-
-    private const string DFA2_eotS =
-        "\x12\xFFFF";
-    private const string DFA2_eofS =
-        "\x12\xFFFF";
-    private const string DFA2_minS =
-        "\x01\x11\x02\x05\x05\x01\x01\xFFFF\x03\x01\x01\xFFFF\x01\x04\x01"+
-        "\xFFFF";
-    private const string DFA2_maxS =
-        "\x07\x1C\x01\xFFFF\x03\x1C\x01\xFFFF\x01\x12\x01\xFFFF";
-    private const string DFA2_acceptS =
-        "\x07\xFFFF\x01\x01\x03\xFFFF\x01\x02\x01\xFFFF";
-    private const string DFA2_specialS =
-        "\x12\xFFFF}>";
-    private static readonly string[] DFA2_transitionS = {
-            "\x01\x01\x01\x07\x01\x02\x01\x03\x01\x04\x01\x05\x01\x06\x01"+
-            "\xFFFF\x02\b\x01\xFFFF\x02\b",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "\x01\xFFFF",
-            "",
-            "",
-            ""
-    };
-
-    private static readonly short[] DFA2_eot = DFA.UnpackEncodedString(DFA2_eotS);
-    private static readonly short[] DFA2_eof = DFA.UnpackEncodedString(DFA2_eofS);
-    private static readonly char[] DFA2_min = DFA.UnpackEncodedStringToUnsignedChars(DFA2_minS);
-    private static readonly char[] DFA2_max = DFA.UnpackEncodedStringToUnsignedChars(DFA2_maxS);
-    private static readonly short[] DFA2_accept = DFA.UnpackEncodedString(DFA2_acceptS);
-    private static readonly short[] DFA2_special = DFA.UnpackEncodedString(DFA2_specialS);
-    private static readonly short[][] DFA2_transition = DFA.UnpackEncodedStringArray(DFA2_transitionS);
-
-    protected class DFA2 : DFA
-    {
-        public DFA2(BaseRecognizer recognizer)
-        {
-            this.recognizer = recognizer;
-            this.decisionNumber = 2;
-            this.eot = ExpressionParserv3Parser.DFA2_eot;
-            this.eof = ExpressionParserv3Parser.DFA2_eof;
-            this.min = ExpressionParserv3Parser.DFA2_min;
-            this.max = ExpressionParserv3Parser.DFA2_max;
-            this.accept = ExpressionParserv3Parser.DFA2_accept;
-            this.special = ExpressionParserv3Parser.DFA2_special;
-            this.transition = ExpressionParserv3Parser.DFA2_transition;
-
-        }
-
-        override public string Description
-        {
-            get { return "117:1: assignmentExpr[Expression expr] : ( ( leftHandSide[null] assignmentOp)=> leftHandSide[expr] assignmentOp assignmentExpr[nc] | ( conditionalExpr[null] assignmentOp)=> conditionalExpr[expr] assignmentOp | conditionalExpr[expr]);"; }
-        }
-    }
-    protected internal int DFA2_SpecialStateTransition(DFA dfa, int s, IIntStream _input) //throws NoViableAltException
-    {
-    	ITokenStream input = (ITokenStream)_input;
-    	int _s = s;
-        switch ( s )
-        {
-               	case 0 : 
-                   	int LA2_1 = input.LA(1);
-                   	 
-                   	int index2_1 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred1_ExpressionParserv3()) ) { s = 15; }
-
-                   	else if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_1);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 1 : 
-                   	int LA2_2 = input.LA(1);
-                   	 
-                   	int index2_2 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_2);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 2 : 
-                   	int LA2_3 = input.LA(1);
-                   	 
-                   	int index2_3 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_3);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 3 : 
-                   	int LA2_4 = input.LA(1);
-                   	 
-                   	int index2_4 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_4);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 4 : 
-                   	int LA2_5 = input.LA(1);
-                   	 
-                   	int index2_5 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_5);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 5 : 
-                   	int LA2_6 = input.LA(1);
-                   	 
-                   	int index2_6 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_6);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 6 : 
-                   	int LA2_7 = input.LA(1);
-                   	 
-                   	int index2_7 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_7);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 7 : 
-                   	int LA2_8 = input.LA(1);
-                   	 
-                   	int index2_8 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_8);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 8 : 
-                   	int LA2_9 = input.LA(1);
-                   	 
-                   	int index2_9 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_9);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 9 : 
-                   	int LA2_10 = input.LA(1);
-                   	 
-                   	int index2_10 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_10);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 10 : 
-                   	int LA2_11 = input.LA(1);
-                   	 
-                   	int index2_11 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_11);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 11 : 
-                   	int LA2_12 = input.LA(1);
-                   	 
-                   	int index2_12 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_12);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 12 : 
-                   	int LA2_13 = input.LA(1);
-                   	 
-                   	int index2_13 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_13);
-                   	if ( s >= 0 ) return s;
-                   	break;
-               	case 13 : 
-                   	int LA2_14 = input.LA(1);
-                   	 
-                   	int index2_14 = input.Index();
-                   	input.Rewind();
-                   	s = -1;
-                   	if ( (synpred2_ExpressionParserv3()) ) { s = 16; }
-
-                   	else { s = 17; }
-
-                   	 
-                   	input.Seek(index2_14);
-                   	if ( s >= 0 ) return s;
-                   	break;
-        }
-        if (state.backtracking > 0) {state.failed = true; return -1;}
-        NoViableAltException nvae75 =
-            new NoViableAltException(dfa.Description, 2, _s, input);
-        dfa.Error(nvae75);
-        throw nvae75;
-    }
  
 
     public static readonly BitSet FOLLOW_expression_in_toplevelExpression74 = new BitSet(new ulong[]{0x0000000000000000UL});

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NationalInstruments.VeriStand.Data;
+using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi;
+using Xunit;
+
+namespace RealTimeSequenceDefinitionApi.Tests
+{
+    public class SequenceTests
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public SequenceTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        private string Save(RealTimeSequence sequence, string name)
+        {
+            string path = Path.Combine(dir, name + ".nivsseq");
+            sequence.SaveSequence(path);
+            return path;
+        }
+
+        /// <summary>
+        /// A subsequence: Scale(x) returns x * k, where k is a by-reference parameter.
+        /// </summary>
+        private string SaveSubsequence()
+        {
+            var sub = new RealTimeSequence("result", new DoubleValue(0));
+            sub.Variables.Parameters.AddParameter(new ParameterDeclaration("x", new DoubleValue(1), EvaluationMethod.ByValue));
+            sub.Variables.Parameters.AddParameter(new ParameterDeclaration("k", new DoubleValue(2), EvaluationMethod.ByReference));
+            sub.Code.Main.AddStatement(new Expression("result = x * k"));
+            return Save(sub, "Scale");
+        }
+
+        private RealTimeSequence BuildEveryStatement(string subPath)
+        {
+            var seq = new RealTimeSequence("ok", new BooleanValue(true));
+            seq.References.AddReference(new Reference("Scale", subPath));
+            seq.Variables.Parameters.AddParameter(new ParameterDeclaration("gain", new DoubleValue(1.5), EvaluationMethod.ByValue));
+            seq.Variables.Parameters.AddParameter(new ParameterDeclaration("limits", new DoubleValueArray(new[] { 1.0, 2.0 }), EvaluationMethod.ByReference));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("total", new DoubleValue(0)));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("count", new I32Value(3)));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("samples", new I64ValueArray(new long[] { 4, 5, 6 })));
+            seq.Variables.ChannelReferences.AddChannelReference(new ChannelReferenceDeclaration("speed", new SystemDefinitionChannelResource("Aliases/Speed")));
+
+            seq.Code.Setup.AddStatement(new Comment("start at zero"));
+            seq.Code.Setup.AddStatement(new Expression("total = 0"));
+            seq.Code.Main.AddStatement(new IfElse(new Expression("gain > 1"), new Block(new Statement[] { "total = Scale(gain, total)" }), new Block(new Statement[] { "total = -1" })));
+            seq.Code.Main.AddStatement(new WhileLoop(new Expression("total < 10"), true, new Block(new Statement[] { "total += 1" })));
+            seq.Code.Main.AddStatement(new DoWhileLoop(new Expression("count > 0"), false, new Block(new Statement[] { "count -= 1" })));
+            seq.Code.Main.AddStatement(new ForLoop("i", new Expression("count"), true, new Block(new Statement[] { "total = total + i" })));
+            seq.Code.Main.AddStatement(new ForEachLoop("s", new Expression("samples"), false, new Block(new Statement[] { "total = total + s" })));
+            seq.Code.Main.AddStatement(new Switch(new Expression("count"),
+                new Cases(new[] { new CaseStatement(new Expression("1"), new Block(new Statement[] { "speed = 1" })), new CaseStatement(new Expression("2"), new Block(new Statement[] { new Yield() })) }),
+                new DefaultCase()));
+            var worker = new Task("worker", new Block(new Statement[] { "total = Scale(total, total)", new Yield() }));
+            var watcher = new Task("watcher", new Block(new Statement[] { new StopTask("worker") }));
+            seq.Code.Main.AddStatement(new Multitask(new[] { worker, watcher }));
+            seq.Code.Main.AddStatement(new GenerateError(-7, "too fast", ErrorAction.StopSequence));
+            seq.Code.CleanUp.AddStatement(new Expression("speed = 0"));
+            return seq;
+        }
+
+        [Fact]
+        public void SequenceWithEveryStatementSavesAndLoadsEqual()
+        {
+            var seq = BuildEveryStatement(SaveSubsequence());
+            string path = Save(seq, "Top");
+            var loaded = new RealTimeSequence(path);
+            Assert.True(seq.Equals(loaded));
+            Assert.Equal(seq.Code.Main.Body.Statements.Length, loaded.Code.Main.Body.Statements.Length);
+            Assert.IsType<DoWhileLoop>(loaded.Code.Main.Body.Statements[2]);
+            Assert.Equal("start at zero", ((Comment)loaded.Code.Setup.Body.Statements[0]).Text);
+            Assert.Equal(new[] { 4L, 5L, 6L }, ((I64ValueArray)loaded.Variables.LocalVariables.Variables[2].DefaultValue).Value);
+        }
+    
+        [Fact]
+        public void CompilingGivesTheImageAndTheQueries()
+        {
+            string subPath = SaveSubsequence();
+            string path = Save(BuildEveryStatement(subPath), "Top");
+            var compiler = new Compiler(path, true);
+
+            Assert.DoesNotContain(compiler.CompilationEvents, e => e.EventType == CompilationEventType.Error);
+            Assert.Equal(path, compiler.GetTopLevelRealTimeSequence().FilePath);
+            Assert.Equal(2, compiler.GetRealTimeSequence(subPath).Variables.Parameters.Variables.Length);
+            Assert.True(compiler.ContainsFaulting);
+            Assert.True(compiler.IsDebuggable);
+            long slot;
+            compiler.FindVariable(path, "total", out slot);
+            // After the reserved slot, the return value, two parameters and a channel.
+            Assert.Equal(5, slot);
+            compiler.FindVariable(path, "nothing", out slot);
+            Assert.Equal(-1, slot);
+
+            long[] image = compiler.CompiledInstance;
+            Assert.Equal(2, image[0]);
+            Assert.Equal(compiler.SequenceIndex[1].FirstInstruction, image[2]);
+            Assert.Equal(compiler.Codespace.Length, image[3]);
+            // Scale is called from the main task and from the worker task: two instances.
+            Assert.Equal(2, compiler.SequenceIndex[1].CloneCount);
+            string file;
+            compiler.FindSequenceByDataspaceId(2, out file);
+            Assert.Equal(subPath, file);
+        }
+
+        [Fact]
+        public void CalledSubsequencePathsAreListed()
+        {
+            string subPath = SaveSubsequence();
+            var seq = BuildEveryStatement(subPath);
+            seq.References.AddReference(new Reference("Unused", Path.Combine(dir, "Unused.nivsseq")));
+            seq.Code.Main.AddStatement(new Expression("NotAReference(1)"));
+            Assert.Equal(new[] { subPath }, seq.FindAllCalledSubsequencePaths());
+        }
+    }
+}
