@@ -696,7 +696,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             if (IsValid == false)
             {
                 compiler.ReportEvent(CompilationEvent.InvalidExpression(this, ParseErrors));
-                info = new DataSpaceIndexEntry(string.Empty, DataType.Void, -1, -1, -1, new VoidValue());
+                info = new DataSpaceIndexEntry(string.Empty, DataType.Void, -1, -1, 0, new VoidValue());
                 return -1;
             }
 
@@ -865,7 +865,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                         {
                             compiler.ReportEvent(CompilationEvent.AliasDoesNotExist(this));
                             destinationIndex = -1;
-                            info = new DataSpaceIndexEntry(string.Empty, DataType.Void, -1, -1, -1, new VoidValue());
+                            info = new DataSpaceIndexEntry(string.Empty, DataType.Void, -1, -1, 0, new VoidValue());
                         }
                         else
                         {

@@ -117,5 +117,105 @@ namespace RealTimeSequenceDefinitionApi.Tests
             seq.Code.Main.AddStatement(new Expression("NotAReference(1)"));
             Assert.Equal(new[] { subPath }, seq.FindAllCalledSubsequencePaths());
         }
+    
+        private static CompilationEventCode[] CompileErrors(string path)
+        {
+            var e = Assert.Throws<StimulusProfileCompilationException>(() => new Compiler(path, false));
+            return e.Events.Select(x => x.Code).ToArray();
+        }
+
+        private string SaveCalling(string name, string alias, string calledPath, string statement)
+        {
+            var seq = new RealTimeSequence();
+            seq.References.AddReference(new Reference(alias, calledPath));
+            seq.Code.Main.AddStatement(new Expression(statement));
+            return Save(seq, name);
+        }
+
+        [Fact]
+        public void FaultySequencesGiveTheirCompilationEvents()
+        {
+            string subPath = SaveSubsequence();
+            var undeclared = new RealTimeSequence();
+            undeclared.Code.Main.AddStatement(new Expression("y = 1"));
+            Assert.Contains(CompilationEventCode.VariableUndeclared, CompileErrors(Save(undeclared, "Undeclared")));
+
+            // An expression that does not parse reports just that, and its void type.
+            var invalid = new RealTimeSequence();
+            invalid.Code.Main.AddStatement(new Switch(new Expression("1 +")));
+            Assert.Equal(new[] { CompilationEventCode.InvalidExpression, CompilationEventCode.VoidSwitchExpression }, CompileErrors(Save(invalid, "Invalid")));
+
+            Assert.Contains(CompilationEventCode.WrongNumberOfArguments, CompileErrors(SaveCalling("Args", "Scale", subPath, "Scale(1)")));
+
+            string missing = SaveCalling("Missing", "Gone", Path.Combine(dir, "Gone.nivsseq"), "Gone()");
+            Assert.Contains(CompilationEventCode.SequenceFileDoesNotExist, CompileErrors(missing));
+
+            Assert.Equal(new[] { CompilationEventCode.TopLevelSequenceFileDoesNotExist }, CompileErrors(Path.Combine(dir, "None.nivsseq")));
+        }
+
+        [Fact]
+        public void RecursionBetweenFilesIsFound()
+        {
+            string a = Path.Combine(dir, "A.nivsseq"), b = Path.Combine(dir, "B.nivsseq"), c = Path.Combine(dir, "C.nivsseq");
+            SaveCalling("A", "B", b, "B()");
+            SaveCalling("B", "C", c, "C()");
+            SaveCalling("C", "A", a, "A()");
+            var e = Assert.Throws<StimulusProfileCompilationException>(() => new Compiler(a, false));
+            var recursion = Assert.Single(e.Events, x => x.Code == CompilationEventCode.Recursion);
+            Assert.Contains(a + "->" + b + "->" + c + "->" + a, recursion.Message);
+
+            // A sequence called twice is not recursion.
+            SaveCalling("C", "Scale", SaveSubsequence(), "Scale(1, 2)");
+            var compiler = new Compiler(b, false);
+            Assert.Equal(3, compiler.SequenceIndex.Length);
+        }
+
+        [Fact]
+        public void DataSpacesLayOutParametersArraysAndChannels()
+        {
+            var seq = new RealTimeSequence("ret", new I32Value(0));
+            seq.Variables.Parameters.AddParameter(new ParameterDeclaration("byValue", new U32Value(1), EvaluationMethod.ByValue));
+            seq.Variables.Parameters.AddParameter(new ParameterDeclaration("byRef", new DoubleValue(1), EvaluationMethod.ByReference));
+            seq.Variables.Parameters.AddParameter(new ParameterDeclaration("table", new DoubleValueArray(new[] { 1.0, 2.0 }), EvaluationMethod.ByValue));
+            seq.Variables.ChannelReferences.AddChannelReference(new ChannelReferenceDeclaration("speed", new SystemDefinitionChannelResource("Aliases/Speed")));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("flags", new BooleanValueArray(new[] { true, false, true })));
+            var compiler = new Compiler(Save(seq, "Layout"), false);
+
+            var entries = compiler.Dataspaces[0].index.ToArray();
+            Assert.Equal(new[] { "$__RESERVED__$", "ret", "byValue", "byRef", "table", "speed", "flags" }, entries.Select(x => x.name));
+            Assert.Equal(new long[] { 0, 0, 8, 16, 40, -1, 64 }, entries.Select(x => x.offset));
+            Assert.Equal(new long[] { 0, 0, 0, 1, 0x31, 0x2000, 0x30 }, entries.Select(x => x.flags));
+            Assert.Equal(new long[] { 0, 4, 4, 8, 16, 8, 3 }, entries.Select(x => x.size));
+            Assert.Equal(DataType.DBL, entries[4].type);
+            Assert.Equal(72, compiler.Dataspaces[0].datasize);
+
+            // Redeclaring a name is an event, not an exception of another kind.
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("byValue", new I32Value(0)));
+            Assert.Contains(CompilationEventCode.LocalDeclarationError, CompileErrors(Save(seq, "Twice")));
+        }
+
+        [Fact]
+        public void ArithmeticPromotesToTheWiderTypeAndMismatchesAreReported()
+        {
+            var seq = new RealTimeSequence();
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("n", new I32Value(1)));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("u", new U64Value(2)));
+            seq.Variables.LocalVariables.AddLocalVariable(new LocalDeclaration("d", new DoubleValue(3)));
+            // The inner results go to temporaries of the wider operand type.
+            seq.Code.Main.AddStatement(new Expression("d = (n + u) * 1.5"));
+            seq.Code.Main.AddStatement(new Expression("u = n * 1.5 + u"));
+            var compiler = new Compiler(Save(seq, "Promote"), false);
+            var temps = compiler.Dataspaces[0].index.Where(x => x.name.StartsWith("$__TEMP_")).Select(x => x.type).ToArray();
+            Assert.Equal(DataType.U64, temps[0]);
+            Assert.Equal(DataType.DBL, temps[1]);
+
+            seq.Code.Main.AddStatement(new Expression("d = true + 1"));
+            seq.Code.Main.AddStatement(new WhileLoop(new Expression("n"), false));
+            seq.Code.Main.AddStatement(new Expression("d = n > 0 ? u : d"));
+            var codes = CompileErrors(Save(seq, "Mismatch"));
+            Assert.Contains(CompilationEventCode.NoMatchingSignature, codes);
+            Assert.Contains(CompilationEventCode.InvalidTestExpressionType, codes);
+            Assert.Contains(CompilationEventCode.ConditionalExpressionTypeMismatch, codes);
+        }
     }
 }
