@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using NationalInstruments.VeriStand.ClientAPI;
@@ -264,7 +265,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                     {
                         // not repeat of another parameter
                         double doubleTest;
-                        if (Double.TryParse(this.m_paramVals[index], out doubleTest))
+                        if (Double.TryParse(this.m_paramVals[index], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleTest))
                         {
                             //this is a constant
                             this.ProcessConstant(index);
@@ -391,13 +392,12 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                 try
                 {
                     this.m_rts.Variables.LocalVariables.AddLocalVariable(
-                        new LocalDeclaration(this.m_paramNames[index], new DoubleValue(Double.Parse(this.m_paramVals[index]))));
+                        new LocalDeclaration(this.m_paramNames[index], new DoubleValue(Double.Parse(this.m_paramVals[index], NumberStyles.Float, CultureInfo.InvariantCulture))));
                 }
                 catch (ArgumentException e)
                 {
-                    // Keeps only the first line of the library message. It assumes the message
-                    // contains a '\r'.
-                    string message = e.Message.Substring(0, e.Message.IndexOf('\r'));
+                    // Keeps only the first line of the library message.
+                    string message = e.Message.Split('\r', '\n')[0];
                     // ++index turns the 0-based row index into a 1-based line number in the
                     // message.
                     throw new ParameterFileParseException(String.Format(Resources.ParamFileIllegalNameSyntax, ++index, message), e);
@@ -572,7 +572,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                 }
                 catch (ArgumentException e)
                 {
-                    string message = e.Message.Substring(0, e.Message.IndexOf('\r'));
+                    string message = e.Message.Split('\r', '\n')[0];
                     throw new ParameterFileParseException(String.Format(Resources.ParamFileIllegalNameSyntax, ++index, message), e);
                 }
             }
@@ -719,9 +719,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                             }
                         }
                         // replace all parameter names with alias or else we will have the exact same parameter declared twice
-                        foreach (int index in paramNameToAllIndices[this.m_paramNames[paramIndex]])
+                        string bracedName = this.m_paramNames[paramIndex];
+                        foreach (int index in paramNameToAllIndices[bracedName])
                         {
-                            if (this.m_paramNames[index] == this.m_paramNames[paramIndex])
+                            if (this.m_paramNames[index] == bracedName)
                             {
                                 this.m_paramNames[index] = tempAlias;
                             }
@@ -780,7 +781,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                 // sequence runs for a single step only.
                 if (Enum.GetNames(typeof(ModelParameterParser.DisallowedFunctionNames)).Contains(e.ExpressionString.Substring(0, indexOfOpenHook)))
                 {
-                    throw new ParameterFileParseException(String.Format(Resources.ParamFileDisAllowedFunction, e.Identifier));
+                    throw new ParameterFileParseException(String.Format(Resources.ParamFileDisAllowedFunction, e.ExpressionString.Substring(0, indexOfOpenHook)));
                 }
             }
 
@@ -824,7 +825,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
 
         private bool TryParseMatrixElement(string stringToParse, out double val)
         {
-            bool success = Double.TryParse(stringToParse, out val);
+            bool success = Double.TryParse(stringToParse, NumberStyles.Float, CultureInfo.InvariantCulture, out val);
             if (!success)
             {
                 // accept a simple fraction such as 1/3
@@ -834,8 +835,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                 // Accepts "a/b" only when both sides parse as numbers. For "1/3" the result is
                 // 0.333.... A '/' at the start or end is rejected.
                 if (slashIndex != -1 && slashIndex != 0 && slashIndex != stringToParse.Length - 1 &&
-                    Double.TryParse(stringToParse.Substring(0, slashIndex), out numerator) &&
-                    Double.TryParse(stringToParse.Substring(slashIndex + 1), out denominator))
+                    Double.TryParse(stringToParse.Substring(0, slashIndex), NumberStyles.Float, CultureInfo.InvariantCulture, out numerator) &&
+                    Double.TryParse(stringToParse.Substring(slashIndex + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out denominator))
                 {
                     val = numerator / denominator;
                     success = true;

@@ -55,7 +55,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
             int index = 0;
             using (StreamReader streamReader = new StreamReader(this.m_fileName))
             {
-                while (this.m_csv.ReadNextRecord())
+                while (this.ReadNextRecord())
                 {
                     string line = streamReader.ReadLine();
                     if (!line.Contains(this.m_delimiter.ToString()))
@@ -84,6 +84,22 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
             }
 
             return index;
+        }
+
+        /// <summary>
+        /// A record the CSV reader refuses (too few or too many fields) still counts as a line,
+        /// so that the line checks above report it.
+        /// </summary>
+        private bool ReadNextRecord()
+        {
+            try
+            {
+                return this.m_csv.ReadNextRecord();
+            }
+            catch (MalformedCsvException)
+            {
+                return true;
+            }
         }
     }
 }

@@ -46,7 +46,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.ZipDistrib
             {
                 // Part names are taken relative to the staging folder. For example, a staged file
                 // at <staging>\Sub.nivsseq becomes the part /Sub.nivsseq.
-                Uri sequenceDirUri = new Uri(nivsZipPath);
+                Uri sequenceDirUri = new Uri(nivsZipPath + Path.DirectorySeparatorChar);
                 foreach (string filename in processedFiles)
                 {
                     Uri normalizedFilename = PackUriHelper.CreatePartUri(sequenceDirUri.MakeRelativeUri(new Uri(filename)));
