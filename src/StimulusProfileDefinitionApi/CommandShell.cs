@@ -31,6 +31,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// </summary>
         public CommandShell(CommandShell node) : this(node.FileName, node.Arguments, node.WaitToComplete, node.WaitToCompleteTimeout, node.HideCommandShellWindow, node.RedirectStandardOutput, node.RedirectStandardError)
         {
+            Description = node.Description;
+            ResXKey = node.ResXKey;
         }
 
         public CommandShell() : this(string.Empty, string.Empty, false, -1, false, false, false)

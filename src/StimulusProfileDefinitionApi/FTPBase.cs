@@ -63,6 +63,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 this.BufferLength = node.BufferLength;
             }
             this.Description = node.Description;
+            this.ResXKey = node.ResXKey;
             this.EnableProxy = node.EnableProxy;
             this.Filter = node.Filter;
             this.OverwriteExistingFileBehavior = node.OverwriteExistingFileBehavior;

@@ -22,6 +22,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         public LaunchNIVeriStand(LaunchNIVeriStand node) : 
                 this()
         {
+            Description = node.Description;
+            ResXKey = node.ResXKey;
             if ((node.Timeout > 0))
             {
                 this.Timeout = node.Timeout;

@@ -31,6 +31,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// </summary>
         /// <param name="groupName">The group name.</param>
         public SetupStepGroup(string groupName) : base(groupName)
-        { }
+        {
+            Uid = NationalInstruments.VeriStand.Internal.ResXKeys.Setup;
+        }
     }
 }

@@ -48,6 +48,32 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       [NonSerialized] private SynchronizedMessageQueue<ExecutionSystemMessage> execQ;
       private System.Object taskId;
 
+      static StimulusProfile()
+      {
+         fileFormatVersionTag = ResXKeys.RTSVersionInternalName;
+         _currentVersion = new XMLVersionInfo(uint.Parse(ResXKeys.SPVersionMajor),
+                                              uint.Parse(ResXKeys.SPVersionMinor),
+                                              uint.Parse(ResXKeys.SPVersionFix),
+                                              uint.Parse(ResXKeys.SPVersionBuild));
+         // No older profile format ships an upgrade step yet.
+         mutationVersions = new XMLVersionInfo[0];
+         mutationFiles = new[] {
+            ResXKeys.RTSVersionInternalName,
+            ResXKeys.RTSVersionMajorInternalName,
+            ResXKeys.RTSVersionMinorInternalName,
+            ResXKeys.RTSVersionFixInternalName,
+            ResXKeys.RTSVersionBuildInternalName };
+         schemaPath = @"pack://application:,,,/NationalInstruments.VeriStand.StimulusProfileDefinitionApi;component/Stimulus Profile Definition.xsd";
+
+         serializer = new XMLSerializerUtils<StimulusProfile>();
+         serializer.SetFileFormatVersion(fileFormatVersionTag, _currentVersion);
+         serializer.SetWarnings(ResXKeys.SPFileFormatVersionMismatchWarning, ResXKeys.SPSchemaMismatchWarning);
+
+         _resultsDir = ResXKeys.SPDefaultResultsDirectory;
+         _resultFile = ResXKeys.SPResultFile;
+         _defaultUut = ResXKeys.SPDefaultUut;
+      }
+
       public StimulusProfile()
          : base()
       {

@@ -55,6 +55,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// <param name="node">The node.</param>
         public UpdateModelParametersFromFile(UpdateModelParametersFromFile node) : this()
         {
+            Description = node.Description;
+            ResXKey = node.ResXKey;
             // Copies through the property setters, so Target throws if the source's target is
             // empty; the property-changed events fire on the new instance.
             this.FilePath = node.FilePath;

@@ -96,5 +96,15 @@ namespace NationalInstruments.VeriStand.Internal
         public const string RtsTimestampArrayTag = "_Timestamps";
         public const string RtsValueArrayTag = "_Values";
         public const string RtsWithinToleranceTag = "_WithinTolerance";
+
+        public const string SPVersionMajor = "1";
+        public const string SPVersionMinor = "0";
+        public const string SPVersionFix = "0";
+        public const string SPVersionBuild = "0";
+        public const string SPFileFormatVersionMismatchWarning = "The file format version {0} of the stimulus profile differs from the current version {1}.";
+        public const string SPSchemaMismatchWarning = "The stimulus profile file {0} does not match the profile schema: {1}";
+        public const string SPDefaultResultsDirectory = "Results";
+        public const string SPResultFile = "Test Results.xml";
+        public const string SPDefaultUut = "Default UUT";
     }
 }
