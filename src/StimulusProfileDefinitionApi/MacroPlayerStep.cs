@@ -101,6 +101,13 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                     player.PlayMacro(playMode);
                 }
             }
+            else
+            {
+                // Without a player nothing would ever complete the step.
+                errCode = unchecked((uint)ErrorCode.GenericError);
+                errString = "No macro player is available on the gateway.";
+                OnMacroComplete();
+            }
         }
 
         void OnMacroErrorMessage(uint errCode, string errString)
@@ -148,10 +155,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 
         internal override void Finalize(TestExecutionContext context)
         {
-            // Assumes player is non-null; if the factory returned null in InitializeStep, this
-            // line throws.
-            player.OnMacroComplete -= OnMacroComplete;
-            player.OnMacroErrorMessage -= OnMacroErrorMessage;
+            if (player != null)
+            {
+                player.OnMacroComplete -= OnMacroComplete;
+                player.OnMacroErrorMessage -= OnMacroErrorMessage;
+            }
             player = null;
         }
               

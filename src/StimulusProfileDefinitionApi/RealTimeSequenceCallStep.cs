@@ -187,6 +187,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             Test resultAtml = new Test(new Error((ErrorCode)(-307654), String.Empty, Resources.ConfigurationNotDeployedErrorMessage));
             StoreResultData(resultAtml, this.startTime, DateTime.Now);
             OnExecuteStepCompleted(resultAtml);
+            // The step is complete: a later completion of the sequence must not complete it again.
+            this.session.get_Sequence(this.session.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
+            this.wksp.OnSystemStateChange -= wksp_OnSystemStateChange;
             this.session = null;
           }
         }

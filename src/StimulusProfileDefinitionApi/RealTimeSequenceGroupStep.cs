@@ -256,6 +256,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                     }
                     session.SessionComplete += new DOnSessionComplete(SessionCompleted);
                 }
+                else
+                {
+                    // Without a session nothing would ever complete the step.
+                    throw new VeriStandException(ErrorCode.GenericError, "No sequence session is available on the gateway.");
+                }
             }
         }
         
@@ -277,8 +282,14 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 Atml.Test result = new Atml.Test(error);
                 StoreResultData(result, startTime, DateTime.Now);
                 OnExecuteStepCompleted(result);
-                // Event handlers are not detached here; Finalize skips detaching them because
-                // session is null by then.
+                // The step is complete: later completions of the session must not complete it
+                // again, and Finalize skips detaching because session is null by then.
+                foreach (string s in session.SequenceNames)
+                {
+                    session.GetSequence(s).SequenceComplete -= new DOnSequenceComplete(SequenceCompleted);
+                }
+                session.SessionComplete -= new DOnSessionComplete(SessionCompleted);
+                wksp.OnSystemStateChange -= new DOnSystemStateChange(wksp_OnSystemStateChange);
                 session = null;
               }
             }

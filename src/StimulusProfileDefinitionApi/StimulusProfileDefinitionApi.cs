@@ -232,6 +232,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
          {
             var testGroup = resultTable[parent] as TestGroup;
             testGroup.Items = testGroup.Items.Concat(new Action[] { stepCompleteMessage.StepResult }).ToArray();
+            // The group lasts until its last step ends.
+            testGroup.endDateTime = stepCompleteMessage.StepResult.endDateTime;
          }
          // This climbs all the way to the root, including the profile itself, whose result is
          // looked up only if it is a StepGroup.
@@ -459,6 +461,13 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                            {
                               current.ContinueStep();
                            }
+                        }
+                        else if (!abortSet)
+                        {
+                           // Paused between steps: go on to CleanUp at once.
+                           SetState(StepExecutionState.Running);
+                           current = ExecuteNextStep(toExecute, context, resultTable, stopSet);
+                           if (current == null) done = true;
                         }
                         break;
 
