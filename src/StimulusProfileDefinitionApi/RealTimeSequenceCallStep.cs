@@ -472,6 +472,13 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             {
               events.Add(CompilationEvent.InvalidChannelMapping(this, ((SystemDefinitionChannelResource)this.ParameterAssignments[i].Value).Channel, i, seq.FileName));
             }
+            // The assignment must name a parameter of the sequence and give a value of its type.
+            ParameterDeclaration parameter = seq.Variables.Parameters.Variables.FirstOrDefault(x => x.Identifier == this.ParameterAssignments[i].ParameterName);
+            DataValue value = this.ParameterAssignments[i].Value as DataValue;
+            if (parameter == null || (value != null && value.Type != parameter.DefaultValue.Type))
+            {
+              events.Add(CompilationEvent.InvalidChannelMapping(this, this.ParameterAssignments[i].ParameterName + " = " + this.ParameterAssignments[i].Value, i, seq.FileName));
+            }
           }
         }
 
