@@ -41,7 +41,7 @@ namespace NationalInstruments.VeriStand
 
         public Error(Exception exception)
             : this(exception is VeriStandException ? ((VeriStandException)exception).Code : unchecked((uint)ErrorCode.GenericError),
-                   exception.ToString(), exception.Message) { }
+                   string.Empty, exception.Message) { }
 
         public uint Code { get; private set; }
 

@@ -17,7 +17,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
     public abstract class FTPBase : ActionStep
     {
         private string serverURL;
-        private string filter;
+        private string filter = string.Empty;
         private bool enableSSL;
         private uint timeout;
         private string userName;
@@ -332,8 +332,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         
         /// <summary>
         /// The filter is a regular expression. Matching it against an empty string makes Regex
-        /// throw on an invalid pattern before the value is stored, so a bad pattern leaves the old
-        /// filter in place.
+        /// throw on an invalid pattern before the value is stored; a bad pattern is refused with an
+        /// ArgumentException and the old filter stays in place.
         /// </summary>
         public virtual string Filter
         {
@@ -354,7 +354,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 }
                 catch (System.Exception ex)
                 {
-                    new System.ArgumentException(ex.Message, "Filter");
+                    throw new System.ArgumentException(ex.Message, "Filter");
                 }
             }
         }
@@ -652,6 +652,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             }
             r.KeepAlive = false;
             r.UsePassive = this.UsePassive;
+            r.EnableSsl = this.SSL;
             return r;
         }
     }

@@ -61,7 +61,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 }
                 catch (System.Exception ex)
                 {
-                    new System.ArgumentException(ex.Message, "Filter");
+                    throw new System.ArgumentException(ex.Message, "Filter");
                 }
             }
         }
@@ -176,8 +176,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                     // Throws when the name would resolve outside Destination, for example a listed
                     // name containing "..".
                     string destinationFilePath = this.GetDestinationFilePath(resultFilePath);
-                    // Skip leaves outputStream unset, because no download takes place. Overwrite
-                    // truncates an existing file. Unique picks a free local name in Destination.
+                    // Skip downloads only a file that does not exist yet. Overwrite truncates an
+                    // existing file. Unique picks a free local name in Destination.
                     switch (this.OverwriteExistingFileBehavior)
                     {
                         case OverwriteExistingFileBehavior.Overwrite:
@@ -188,6 +188,10 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                             if (File.Exists(destinationFilePath))
                             {
                                 doDownload = false;
+                            }
+                            else
+                            {
+                                outputStream = new FileStream(destinationFilePath, System.IO.FileMode.Create);
                             }
                             break;
                         case OverwriteExistingFileBehavior.Unique:

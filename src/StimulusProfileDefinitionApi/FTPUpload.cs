@@ -101,7 +101,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 }
                 catch (System.Exception ex)
                 {
-                    new System.ArgumentException(ex.Message, "Filter");
+                    throw new System.ArgumentException(ex.Message, "Filter");
                 }
             }
         }

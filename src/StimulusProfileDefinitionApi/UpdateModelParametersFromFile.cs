@@ -237,8 +237,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             {
                 try
                 {
-                    // The parser kept here is the one ExecuteStep later uses, so CheckForErrors
-                    // has to run before a non-.m file executes.
+                    // Parsing here reports the file's errors before a run.
                     mpp = new ModelParameterParser(FilePath, delimiter);
                     mpp.ParseFile();
                 }
@@ -309,8 +308,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 }
                 else
                 {
-                    // mpp comes from CheckForErrors; if it never ran here, mpp is null and the
-                    // NullReferenceException is caught below and recorded as the step error.
+                    // A parser parses once, so every run reads the file anew.
+                    mpp = new ModelParameterParser(FilePath, delimiter);
+                    mpp.ParseFile();
                     mpp.Target = Target;
                     mpp.AllowTemporaryVariables = AllowTemporaryVariables;
                     mpp.AliasFile = AliasFile;

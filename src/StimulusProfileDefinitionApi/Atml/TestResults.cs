@@ -235,14 +235,15 @@ namespace NationalInstruments.VeriStand.Atml
         public Test() { }
 
         /// <summary>
-        /// A test that passed, or failed with the error's code and message.
+        /// A test that passed, or failed with the error's code, message and details.
         /// </summary>
         public Test(Error error)
         {
             Outcome = new Outcome { value = error.IsError ? OutcomeValue.Failed : OutcomeValue.Passed };
             if (error.IsError || error.Code != 0)
             {
-                Outcome.qualifier = string.Format(CultureInfo.CurrentCulture, "Error: {0}. Details: {1}", (int)error.Code, error.Message);
+                Outcome.qualifier = string.Format(CultureInfo.CurrentCulture, "Error: {0}. Details: {1}", (int)error.Code,
+                    string.IsNullOrEmpty(error.Details) ? error.Message : error.Message + " (" + error.Details + ")");
             }
         }
 
