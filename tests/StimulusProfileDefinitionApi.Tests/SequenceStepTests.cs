@@ -79,8 +79,14 @@ namespace StimulusProfileDefinitionApi.Tests
             Directory.CreateDirectory(zips);
             int before = Directory.GetFiles(zips).Length;
 
-            var completed = RunTests.Run(profile, Environment.MachineName);
-            Assert.Equal("Failed", RunTests.StepResults(completed.ResultFile)[0].Element(Results + "Outcome").Attribute("value").Value);
+            bool zipped = false;
+            using (var watcher = new FileSystemWatcher(zips, "*.zip") { EnableRaisingEvents = true })
+            {
+                watcher.Created += (s, e) => zipped = true;
+                var completed = RunTests.Run(profile, Environment.MachineName);
+                Assert.Equal("Failed", RunTests.StepResults(completed.ResultFile)[0].Element(Results + "Outcome").Attribute("value").Value);
+            }
+            Assert.True(zipped);
             Assert.Equal(before, Directory.GetFiles(zips).Length);
         }
 
