@@ -12,6 +12,7 @@ using System.Linq;
 using System.Text;
 using NationalInstruments;
 using NationalInstruments.VeriStand;
+using NationalInstruments.VeriStand.ClientAPI;
 using NationalInstruments.VeriStand.Data;
 
 
