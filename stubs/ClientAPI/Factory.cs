@@ -83,7 +83,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
 
         public IStimulusProfileSession GetIStimulusProfileSession(string gateway, string name, SequenceCallInfo[] calls, string description)
         {
-            return new StimulusProfileSession(Gateway.Get(gateway), name, calls);
+            return new StimulusProfileSession(calls);
         }
     }
 

@@ -140,7 +140,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
         private bool paused;
         private bool ending;
 
-        internal StimulusProfileSession(Gateway gateway, string name, SequenceCallInfo[] calls)
+        internal StimulusProfileSession(SequenceCallInfo[] calls)
         {
             var counts = new Dictionary<string, int>();
             foreach (SequenceCallInfo call in calls)

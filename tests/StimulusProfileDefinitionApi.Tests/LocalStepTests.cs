@@ -85,11 +85,6 @@ namespace StimulusProfileDefinitionApi.Tests
             return RunTests.StepResults(RunTests.Run(profile, "localhost").ResultFile);
         }
 
-        private static string Outcome(XElement result)
-        {
-            return result.Element(Results + "Outcome").Attribute("value").Value;
-        }
-
         private static string ParameterText(XElement result, string id)
         {
             return result.Descendants(Results + "Parameter").Single(p => p.Attribute("ID").Value == id).Descendants(Results + "String").Single().Attribute("value").Value;
@@ -101,10 +96,10 @@ namespace StimulusProfileDefinitionApi.Tests
             var results = RunSteps(
                 new CommandShell { FileName = "sh", Arguments = "-c \"echo out; echo err 1>&2\"", WaitToComplete = true, RedirectStandardOutput = true, RedirectStandardError = true },
                 new CommandShell { FileName = InDir("no-such-program"), WaitToComplete = true });
-            Assert.Equal("Passed", Outcome(results[0]));
+            Assert.Equal("Passed", RunTests.Outcome(results[0]));
             Assert.Equal("out", ParameterText(results[0], "Redirected Output").Trim());
             Assert.Equal("err", ParameterText(results[0], "Redirected Error").Trim());
-            Assert.Equal("Failed", Outcome(results[1]));
+            Assert.Equal("Failed", RunTests.Outcome(results[1]));
             Assert.NotEmpty(results[1].Element(Results + "Outcome").Attribute("qualifier").Value);
         }
 
@@ -123,7 +118,7 @@ namespace StimulusProfileDefinitionApi.Tests
                     new FTPUpload(server.Url) { UserName = "tester", Password = "secret", Source = source, SourceIsFolder = true, Filter = @"\.txt$" },
                     new FTPDownload { ServerURL = server.Url, UserName = "tester", Password = "secret", ServerURLIsFolder = true, Filter = @"\.txt$", Destination = target },
                     new FTPDownload { ServerURL = server.Url + "/a.txt", UserName = "tester", Password = "wrong", Destination = Directory.CreateDirectory(InDir("other")).FullName });
-                Assert.Equal(new[] { "Passed", "Passed", "Failed" }, results.Select(Outcome));
+                Assert.Equal(new[] { "Passed", "Passed", "Failed" }, results.Select(RunTests.Outcome));
                 Assert.Contains("530", results[2].Element(Results + "Outcome").Attribute("qualifier").Value);
             }
             Assert.Equal(new[] { "a.txt", "b.txt" }, Directory.GetFiles(served).Select(Path.GetFileName).OrderBy(n => n));
@@ -150,7 +145,7 @@ namespace StimulusProfileDefinitionApi.Tests
                     at(download(OverwriteExistingFileBehavior.Skip, false)),
                     at(download(OverwriteExistingFileBehavior.Unique, false)),
                     at(download(OverwriteExistingFileBehavior.Overwrite, true)));
-                Assert.Equal(new[] { "Passed", "Passed", "Failed" }, results.Select(Outcome));
+                Assert.Equal(new[] { "Passed", "Passed", "Failed" }, results.Select(RunTests.Outcome));
                 Assert.Equal("old a", File.ReadAllText(Path.Combine(target, "a.txt")));
                 Assert.Equal("new b", File.ReadAllText(Path.Combine(target, "b.txt")));
                 Assert.Equal("new a", File.ReadAllText(Path.Combine(target, "a (1).txt")));
@@ -182,7 +177,7 @@ namespace StimulusProfileDefinitionApi.Tests
                 }
             }) { IsBackground = true }.Start();
             var result = RunSteps(new MessageBoxStep { Message = "Serial?", Title = "Operator", DefaultText = "1" }).Single();
-            Assert.Equal("Passed", Outcome(result));
+            Assert.Equal("Passed", RunTests.Outcome(result));
             Assert.Equal("SN-42", result.Element(Results + "Data").Element(Results + "String").Attribute("value").Value);
         }
 
@@ -218,7 +213,7 @@ namespace StimulusProfileDefinitionApi.Tests
             var results = RunSteps(
                 new UpdateModelParametersFromFile { FilePath = InDir("model.m"), Target = "Model" },
                 new UpdateModelParametersFromFile { FilePath = InDir("params.txt"), Target = "Model" });
-            Assert.Equal(new[] { "Passed", "Passed" }, results.Select(Outcome));
+            Assert.Equal(new[] { "Passed", "Passed" }, results.Select(RunTests.Outcome));
             var manager = (ModelManager)new Factory().GetIModelManager2("localhost");
             Assert.Equal(new[] { 2.5 }, manager.GetValue("Model", "gain").Value);
             Assert.Equal(new[] { 6.0, 3, 5, 2, 4, 1 }, manager.GetValue("Model", "matrix").Value);

@@ -82,7 +82,7 @@ namespace StimulusProfileDefinitionApi.Tests
             Assert.Equal(Path.Combine(dir, "Results", "UUT-1", "profile Test Results.xml"), completed.ResultFile);
             var tests = StepResults(completed.ResultFile);
             Assert.Equal(9, tests.Length);
-            Assert.All(tests, t => Assert.Equal("Passed", t.Element(Results + "Outcome").Attribute("value").Value));
+            Assert.All(tests, t => Assert.Equal("Passed", Outcome(t)));
             Assert.Contains(tests[2].Descendants(), e => e.Attribute("value")?.Value == "read:x");
             // A group lasts until its last step ends.
             var main = XDocument.Load(completed.ResultFile).Descendants(Results + "TestGroup").ElementAt(1);
@@ -91,7 +91,7 @@ namespace StimulusProfileDefinitionApi.Tests
             Assert.Equal(StepExecutionState.Idle, profile.State);
         }
     
-        private static string Outcome(XElement result)
+        internal static string Outcome(XElement result)
         {
             return result.Element(Results + "Outcome").Attribute("value").Value;
         }

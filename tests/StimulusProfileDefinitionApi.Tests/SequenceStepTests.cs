@@ -59,13 +59,13 @@ namespace StimulusProfileDefinitionApi.Tests
             var completed = RunTests.Run(profile, "localhost");
             var tests = RunTests.StepResults(completed.ResultFile);
             // The group's own results come last, one per sequence.
-            Assert.Equal(new[] { "Passed", "Failed", "Passed", "Passed", "Failed" }, tests.Select(t => t.Element(Results + "Outcome").Attribute("value").Value));
+            Assert.Equal(new[] { "Passed", "Failed", "Passed", "Passed", "Failed" }, tests.Select(RunTests.Outcome));
             Assert.Equal("True", tests[0].Element(Results + "TestResult").Element(Results + "TestData").Element(Results + "Datum").Attribute("value").Value);
             Assert.Equal("NotEqualTo", tests[1].Descendants(Results + "Expected").Single().Attribute("comparator").Value);
             Assert.Equal(new[] { "5", "1" }, tests[2].Descendants(Results + "Limit").Where(l => l.Attribute("comparator") != null).Select(l => l.Element(Results + "Datum").Attribute("value").Value));
             var groupResult = XDocument.Load(completed.ResultFile).Descendants(Results + "TestGroup").Single(g => g.Attribute("name").Value.Contains("both"));
-            Assert.Equal(new[] { "Passed", "Failed" }, groupResult.Elements(Results + "Test").Select(t => t.Element(Results + "Outcome").Attribute("value").Value));
-            Assert.Equal("Failed", groupResult.Element(Results + "Outcome").Attribute("value").Value);
+            Assert.Equal(new[] { "Passed", "Failed" }, groupResult.Elements(Results + "Test").Select(RunTests.Outcome));
+            Assert.Equal("Failed", RunTests.Outcome(groupResult));
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace StimulusProfileDefinitionApi.Tests
             {
                 watcher.Created += (s, e) => zipped = true;
                 var completed = RunTests.Run(profile, Environment.MachineName);
-                Assert.Equal("Failed", RunTests.StepResults(completed.ResultFile)[0].Element(Results + "Outcome").Attribute("value").Value);
+                Assert.Equal("Failed", RunTests.Outcome(RunTests.StepResults(completed.ResultFile)[0]));
             }
             Assert.True(zipped);
             Assert.Equal(before, Directory.GetFiles(zips).Length);
