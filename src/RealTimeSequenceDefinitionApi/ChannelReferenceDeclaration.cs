@@ -79,9 +79,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             this.Description = node.Description;
             if (node is ParameterDeclaration)
             {
-                // This writes the field directly, so the new resource is not subscribed for change
-                // forwarding the way one set through Channel would be.
-                this.channel = new SystemDefinitionChannelResource((node as ParameterDeclaration).DefaultAssignment);
+                // Set through Channel, so the new resource is subscribed for change forwarding.
+                this.Channel = new SystemDefinitionChannelResource((node as ParameterDeclaration).DefaultAssignment);
             }
             // An array default value from the source maps to a vector channel. Any other type
             // keeps the scalar default set by the chained constructor.
@@ -106,12 +105,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 // A null channel is rejected so that AllocateData, Equals and GetHashCode can
                 // always dereference Channel.
                 if (value == null) { throw new ArgumentNullException("value"); }
-                // The old channel is unsubscribed before the comparison. If the same instance is
-                // assigned again, the handler is removed and not re-added, so forwarding stops for
-                // that channel.
-                if (this.channel != null) { this.channel.PropertyChanged -= this.PropertyChangedForwardingDefaultAssignment; }
+                // Assigning the same instance again changes nothing, so forwarding goes on.
                 if (this.channel != value)
                 {
+                    if (this.channel != null) { this.channel.PropertyChanged -= this.PropertyChangedForwardingDefaultAssignment; }
                     this.channel = value;
                     this.channel.PropertyChanged += this.PropertyChangedForwardingDefaultAssignment;
                     this.OnPropertyChanged(this, new PropertyChangedEventArgs("Channel"));

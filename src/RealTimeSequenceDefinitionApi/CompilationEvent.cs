@@ -574,10 +574,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
         internal static CompilationEvent ModelParameterFileParseError(BaseNode Source, String errorMessage)
         {
-            // The caller's text becomes the format string, so braces in errorMessage are read as
-            // placeholders when Message is read. No details are given and the type is always
-            // Error, without any resource lookup.
-            return new CompilationEvent(new CompilationErrorData(errorMessage, String.Empty, CompilationEventType.Error, CompilationEventCode.ModelParameterFileParseError), Source);
+            // The caller's text is the format's only argument, so braces in it come out as
+            // written. No details are given and the type is always Error, without any resource
+            // lookup.
+            return new CompilationEvent(new CompilationErrorData("{0}", String.Empty, CompilationEventType.Error, CompilationEventCode.ModelParameterFileParseError), Source, errorMessage);
         }
 
         internal static CompilationEvent NegativePreTriggerDuration(BaseNode Source)

@@ -427,13 +427,12 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             if (tree == null)
                 return;
 
-            // Positions use CharPositionInLine, which is a column within one line. They match
-            // offsets into the string only when the expression sits on a single line. With a
-            // multi-line formula, positions from later lines do not line up.
-            int start = ((CommonToken)tokens[tree.TokenStartIndex]).CharPositionInLine;
-            // The end is exclusive: the last token's column plus its length. Example: in "a +
-            // foo", the token "foo" starts at column 4, so end = 7.
-            int end = ((CommonToken)tokens[tree.TokenStopIndex]).CharPositionInLine + ((CommonToken)tokens[tree.TokenStopIndex]).Text.Length;
+            // Positions are the tokens' offsets into the whole input, so a formula written over
+            // several lines slices correctly.
+            int start = ((CommonToken)tokens[tree.TokenStartIndex]).StartIndex;
+            // The end is exclusive: one past the last token's last character. Example: in "a +
+            // foo", the token "foo" starts at offset 4, so end = 7.
+            int end = ((CommonToken)tokens[tree.TokenStopIndex]).StopIndex + 1;
 
             if (updateExpressionString == true)
             {
@@ -451,9 +450,9 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 Operands[i].PopulateCachedStrings(child, Expression, tokens, true);
                 childStrings[i] = Operands[i].ExpressionString;
                 // A child's offset is stored relative to this node's start, which is the base
-                // OperandStringChanged uses. Example: a node starting at column 2 with a child at
-                // column 6 gives offset 4.
-                childOffsets[i] = ((CommonToken)tokens[child.TokenStartIndex]).CharPositionInLine - start;
+                // OperandStringChanged uses. Example: a node starting at offset 2 with a child at
+                // offset 6 gives offset 4.
+                childOffsets[i] = ((CommonToken)tokens[child.TokenStartIndex]).StartIndex - start;
             }
         }
 

@@ -18,8 +18,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
       static string faultValueHeading = "FLT_VALUE";
       static char expectedValuesDelimiter = ';';
       /// <summary>
-      /// Each token is either digits only or a decimal number; empty tokens also match, and the
-      /// parser's Convert calls then fail on them.
+      /// Each token is either digits only or a decimal number. Empty tokens also match; the
+      /// heading's conversions refuse them as an invalid heading.
       /// </summary>
       static string expectedValuesTokenPattern = @"([0-9]*|\d*\.\d{1}?\d*)";
       static string expectedValuesPattern = expectedValuesHeading + @"\(" + expectedValuesTokenPattern + expectedValuesDelimiter + expectedValuesTokenPattern + expectedValuesDelimiter + expectedValuesTokenPattern + @"\)";
@@ -166,9 +166,16 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
          // "EXP(0.5;0.2;10)" yields "0.5", "0.2" and "10".
          string temp = tokenizedHeading[1].Remove(0, 4);
          string[] toleranceArray = temp.Remove(temp.Length - 1).Split(expectedValuesDelimiter);
-         var checkValueChannel = new CheckChannelValuesInfo(tokenizedHeading[2], index, Convert.ToDouble(toleranceArray[0], CultureInfo.InvariantCulture),
-            Convert.ToDouble(toleranceArray[1], CultureInfo.InvariantCulture), Convert.ToInt64(toleranceArray[2], CultureInfo.InvariantCulture) * 1000, numberOfRecords);
-         checkValueChannels.Add(checkValueChannel);
+         try
+         {
+            var checkValueChannel = new CheckChannelValuesInfo(tokenizedHeading[2], index, Convert.ToDouble(toleranceArray[0], CultureInfo.InvariantCulture),
+               Convert.ToDouble(toleranceArray[1], CultureInfo.InvariantCulture), Convert.ToInt64(toleranceArray[2], CultureInfo.InvariantCulture) * 1000, numberOfRecords);
+            checkValueChannels.Add(checkValueChannel);
+         }
+         catch (Exception e) when (e is FormatException || e is OverflowException)
+         {
+            throw new SequenceFileParseException(Properties.Resources.InvalidExpectedValueHeading);
+         }
       }
 
       private static string[] TokenizeFaultHeading(string heading)
@@ -280,8 +287,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             {
                try
                {
-                  // Convert.ToByte rejects values outside 0 to 255 as well as non-integers, but
-                  // only FormatException is caught here.
+                  // Convert.ToByte rejects values outside 0 to 255 as well as non-integers; both
+                  // give the fault-state message below.
                   byte faultStateValue = Convert.ToByte(csv[faultChannels[i].FaultStateIndex], CultureInfo.InvariantCulture);
                   // the CSV is 1/0 for the BOOL to prevent empty lines and take the workload off of the test engineer to format
                   // the sequence files correctly, so we need to make sure that we are converting it correctly here to BOOL for
@@ -295,7 +302,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                      throw new FormatException(string.Format(CultureInfo.CurrentCulture, Properties.Resources.InvalidFaultStateAt, csv.CurrentRecordIndex, faultChannels[i].FaultStateIndex));
                   }
                }
-               catch (FormatException)
+               catch (Exception e) when (e is FormatException || e is OverflowException)
                {
                   throw new FormatException(string.Format(CultureInfo.CurrentCulture, Properties.Resources.InvalidFaultStateAt, csv.CurrentRecordIndex, faultChannels[i].FaultStateIndex));
                }

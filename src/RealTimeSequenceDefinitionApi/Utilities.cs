@@ -48,18 +48,9 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             {
                return true;
             }
-            try
-            {
-               // An all-lowercase name that parses as an Operator member is treated as a keyword.
-               // Enum.Parse also accepts numeric strings, but those never reach here because the
-               // pattern forbids a leading digit.
-               Enum.Parse(typeof(Operator), identifier);
-               return false;
-            }
-            catch (ArgumentException)
-            {
-               return true;
-            }
+            // An all-lowercase name in the keyword list (the lowercase operator names, true, false
+            // and pi) is not valid.
+            return Array.IndexOf(KeywordList(), identifier) < 0;
          }
          return false;
       }

@@ -48,6 +48,9 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 Tuple.Create("Speed,Load\n1,2\n", "timestamp"),
                 Tuple.Create("timestamp,Speed,speed\n0,1,2\n", "duplicate"),
                 Tuple.Create("timestamp,Speed,Load\n0,1,2\n1,2\n", "record 1, field 2"),
+                Tuple.Create("timestamp,#EXP(;0.5;0)#Speed\n0,1\n", "expected value"),
+                Tuple.Create("timestamp,#EXP(0.5;0.5;0)x#Speed\n0,1\n", "expected value"),
+                Tuple.Create("timestamp,#EXP(0.5;0.25;0.5)#Speed\n0,1\n", "expected value"),
             };
             foreach (var c in cases)
             {
@@ -56,6 +59,9 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 Assert.IsType<SequenceFileParseException>(error);
                 Assert.Contains(c.Item2, error.Message);
             }
+            // A fault state outside a byte gives the same message as any other bad state.
+            var fault = Assert.Throws<FormatException>(() => new RealTimeSequence(Write("fault.csv", "timestamp,#FLT_STATE#Brake,#FLT_VALUE#Brake\n0,256,1\n")));
+            Assert.Equal("The fault state in row 0, column 1 is not valid.", fault.Message);
         }
     }
 }

@@ -67,6 +67,24 @@ namespace RealTimeSequenceDefinitionApi.Tests
             Assert.False(Utilities.IsValidIdentifier("abs"));
             Assert.Contains("seqtimeus", Utilities.KeywordList());
             Assert.True(Utilities.IsValidIdentifier(Utilities.ConvertToValidIdentifier("1 speed-x")));
+            // true, false and pi are keywords too.
+            Assert.False(Utilities.IsValidIdentifier("pi"));
+            Assert.Equal("_true", Utilities.ConvertToValidIdentifier("true"));
+            Assert.Throws<System.ArgumentException>(() => new LocalDeclaration("pi", new DoubleValue(0)));
+        }
+
+        [Fact]
+        public void ExpressionsOverSeveralLinesKeepTheirOperandTexts()
+        {
+            var e = Parse("y =\nx + 2");
+            Assert.Equal("x + 2", e.Operands[1].ExpressionString);
+            Assert.Equal("2", e.Operands[1].Operands[1].ExpressionString);
+            e = Parse("y = x\r\n+ 2");
+            Assert.Equal("Assign(y,Add(x,I32:2))", Tree(e));
+            Assert.Equal("x\r\n+ 2", e.Operands[1].ExpressionString);
+            // Replacing an operand splices its text in at the right place.
+            e.Operands[1].Operands[1].SetString("z");
+            Assert.Equal("y = x\r\n+ z", e.ExpressionString);
         }
     }
 }

@@ -79,6 +79,21 @@ namespace RealTimeSequenceDefinitionApi.Tests
         }
     
         [Fact]
+        public void ChannelEditsAreForwardedAfterReassignmentAndConversion()
+        {
+            var assigned = new ChannelReferenceDeclaration("speed", new SystemDefinitionChannelResource("Aliases/Speed"));
+            assigned.Channel = assigned.Channel;
+            var converted = (ChannelReferenceDeclaration)new ParameterDeclaration("load", new DoubleValue(0), EvaluationMethod.ByReference);
+            foreach (var declaration in new[] { assigned, converted })
+            {
+                var changes = new List<string>();
+                declaration.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+                declaration.Channel.Channel = "Aliases/Other";
+                Assert.Equal(new[] { "Channel" }, changes);
+            }
+        }
+
+        [Fact]
         public void CompilingGivesTheImageAndTheQueries()
         {
             string subPath = SaveSubsequence();

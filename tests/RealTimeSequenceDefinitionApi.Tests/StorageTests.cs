@@ -29,7 +29,8 @@ namespace RealTimeSequenceDefinitionApi.Tests
         {
             Directory.CreateDirectory(Path.Combine(dir, "lib"));
             var sub = new RealTimeSequence("r", new DoubleValue(0));
-            string subPath = Path.Combine(dir, "lib", "Sub.nivsseq");
+            // The subsequence has the top-level file's name in another folder.
+            string subPath = Path.Combine(dir, "lib", "Top.nivsseq");
             sub.SaveSequence(subPath);
             var top = new RealTimeSequence();
             top.References.AddReference(new Reference("Sub", subPath));
@@ -47,7 +48,7 @@ namespace RealTimeSequenceDefinitionApi.Tests
             {
                 var relationships = package.GetRelationships().ToDictionary(r => r.TargetUri.ToString(), r => r.RelationshipType);
                 Assert.Equal("http://www.ni.com/veristand/sequences/toplevel", relationships["/Top.nivsseq"]);
-                Assert.Equal("http://www.ni.com/veristand/sequences/dependency", relationships["/Sub.nivsseq"]);
+                Assert.Equal("http://www.ni.com/veristand/sequences/dependency", relationships["/Top_2.nivsseq"]);
                 foreach (PackagePart part in package.GetParts().Where(p => p.ContentType == "text/xml"))
                 {
                     using (var target = File.Create(Path.Combine(extracted, part.Uri.ToString().TrimStart('/'))))
@@ -57,7 +58,7 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 }
             }
             var loaded = new RealTimeSequence(Path.Combine(extracted, "Top.nivsseq"));
-            Assert.Equal(new[] { Path.Combine(extracted, "Sub.nivsseq") }, loaded.FindAllCalledSubsequencePaths());
+            Assert.Equal(new[] { Path.Combine(extracted, "Top_2.nivsseq") }, loaded.FindAllCalledSubsequencePaths());
         }
 
         [Fact]
@@ -69,17 +70,17 @@ namespace RealTimeSequenceDefinitionApi.Tests
             {
                 Write("included.txt", "gain\t1.5\n");
                 Write("alias.txt", "gain\tModel/Gain\n");
-                string file = Write("params.txt", "offset\t-2\nsubscript\tincluded.txt\nM\t[1 2 3; 4 5 1/4]\n{odd name}\t7\n{odd name}\t8\nsum\toffset + gain\n");
+                string file = Write("params.txt", "offset\t-2\nsubscript\tincluded.txt\nM\t[1 2 3; 4 5 1/4]\n{odd name}\t7\n{odd name}\t8\nsum\toffset + gain\nmy_mat\t[offset 2]\n");
                 var parser = new ModelParameterParser(file, '\t') { AliasFile = Path.Combine(dir, "alias.txt") };
                 parser.ParseFile();
                 parser.HandleAliasingWrapper();
 
-                Assert.Equal(new[] { "M", "offset", "Model/Gain", "odd name", "sum" }, parser.ParamNames);
+                Assert.Equal(new[] { "M", "my_mat", "offset", "Model/Gain", "odd name", "sum" }, parser.ParamNames);
                 Assert.Equal(new uint[] { 2, 3 }, parser.ParamData[0].Dim);
                 Assert.Equal(new[] { 1, 4, 2, 5, 3, 0.25 }, parser.ParamData[0].Value);
-                Assert.Null(parser.ParamData[1].Dim);
-                Assert.Equal(new[] { -2.0 }, parser.ParamData[1].Value);
-                Assert.Equal(new[] { 1.5 }, parser.ParamData[2].Value);
+                Assert.Null(parser.ParamData[2].Dim);
+                Assert.Equal(new[] { -2.0 }, parser.ParamData[2].Value);
+                Assert.Equal(new[] { 1.5 }, parser.ParamData[3].Value);
             }
             finally
             {

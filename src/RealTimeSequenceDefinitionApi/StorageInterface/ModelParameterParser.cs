@@ -74,9 +74,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
         }
 
         /// <summary>
-        /// Local names built as prefix + matrix name + "_" + flat element index. ParseFile splits
-        /// them on '_' to find the matrix and slot, so a matrix name containing '_' would be split
-        /// wrongly.
+        /// Local names built as prefix + matrix name + "_" + flat element index. ParseFile takes the
+        /// prefix off and splits at the last '_' to find the matrix and slot.
         /// </summary>
         internal const string TempMatrixVariablePrefix = "NIVSTEMPMATRIXVARIABLE_";
 
@@ -335,9 +334,9 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                     {
                         // For "NIVSTEMPMATRIXVARIABLE_M_5", temp becomes "M" and indexString
                         // becomes "5".
-                        string temp = local.Identifier.Substring(local.Identifier.IndexOf('_') + 1);
-                        string indexString = temp.Substring(temp.IndexOf('_') + 1);
-                        temp = temp.Substring(0, temp.IndexOf('_'));
+                        string temp = local.Identifier.Substring(ModelParameterParser.TempMatrixVariablePrefix.Length);
+                        string indexString = temp.Substring(temp.LastIndexOf('_') + 1);
+                        temp = temp.Substring(0, temp.LastIndexOf('_'));
                         int tempIndex = Int32.Parse(indexString);
                         uint[] matrixDimensionArray = paramData[paramNames.IndexOf(temp)].Dim;
                         // The element index was counted in row-major order, but storage of a

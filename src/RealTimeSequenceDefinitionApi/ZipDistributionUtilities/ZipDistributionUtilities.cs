@@ -141,10 +141,11 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.ZipDistrib
                     }
                     newPath = Path.Combine(directory, newFilename);
                     i++;
-                } while (File.Exists(newPath));
+                } while (File.Exists(newPath) || processedFiles.ContainsValue(newPath));
 
                 // The mapping is recorded before recursing into references, so cyclic references
-                // end at the lookup above instead of recursing forever.
+                // end at the lookup above instead of recursing forever, and the staged name is
+                // taken before a referenced file of the same name looks for one.
                 processedFiles.Add(path, newPath);
 
                 // Only files with exactly the ".nivsseq" extension (a case-sensitive match) are
