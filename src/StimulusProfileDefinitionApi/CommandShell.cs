@@ -237,6 +237,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         {
             Error result = Error.NoError;
             parameters = new List<Parameter>();
+            // Each run keeps only its own captured text.
+            outputString = string.Empty;
+            errorString = string.Empty;
 
             // Add command as a parameter
             parameters.Add(new Parameter("Command", String.Format("{0} {1}", FileName, Arguments)));
@@ -259,33 +262,18 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 process.StartInfo.CreateNoWindow = HideCommandShellWindow;
                 process.Start();
 
-                // ReadToEnd blocks until the child closes stdout, so with output redirected the
-                // step effectively waits for the process even when WaitToComplete is false.
+                // Both streams are read asynchronously, so a child that keeps them open cannot
+                // hold the step past its timeout; each output line keeps its line break.
                 if(RedirectStandardOutput)
                 {
-                    StreamReader reader = process.StandardOutput;
-                    this.outputString = reader.ReadToEnd();
-                    reader.Dispose();
+                    process.OutputDataReceived += (sender, e) => { if (e.Data != null) outputString += e.Data + Environment.NewLine; };
+                    process.BeginOutputReadLine();
                 }
 
                 if(RedirectStandardError)
                 {
-                    if (!RedirectStandardOutput)
-                    {
-                        StreamReader reader = process.StandardError;
-                        this.errorString = reader.ReadToEnd();
-                        reader.Dispose();
-
-                    }
-                    else
-                    {
-                        // With both streams redirected, stderr is read asynchronously so a full
-                        // error pipe cannot block the child while stdout is read to the end.
-                        process.ErrorDataReceived += new DataReceivedEventHandler(Process_ErrorDataReceived);
-                        process.BeginErrorReadLine();
-                    }
-
-                    
+                    process.ErrorDataReceived += new DataReceivedEventHandler(Process_ErrorDataReceived);
+                    process.BeginErrorReadLine();
                 }
 
                 if(WaitToComplete)
@@ -304,6 +292,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                             // Timeout and failure use distinct error codes so the report can tell
                             // them apart.
                             result = new Error(4294967220u, Resources.CommandShellWaitOnCompleteTimedOut);
+                        }
+                        else
+                        {
+                            // The process has exited; this waits for the rest of its output.
+                            process.WaitForExit();
                         }
                     }
                 }

@@ -589,7 +589,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         }
         
         /// <summary>
-        /// Probes with a GetFileSize request. Any failure, including network or login errors,
+        /// Probes with a GetDateTimestamp request, which servers answer in either transfer mode
+        /// (some refuse SIZE in ASCII mode). Any failure, including network or login errors,
         /// counts as "does not exist".
         /// </summary>
         protected bool DoesFileExistOnFTPServer(string sourceFileName)
@@ -599,7 +600,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             FtpWebRequest request = null;
             try
             {
-                request = this.EstablishFTPConnection(WebRequestMethods.Ftp.GetFileSize, new System.Uri((("ftp://" + this.serverURL) + "/") + sourceFileName));
+                request = this.EstablishFTPConnection(WebRequestMethods.Ftp.GetDateTimestamp, new System.Uri((("ftp://" + this.serverURL) + "/") + sourceFileName));
                 response = request.GetResponse();
                 doesExist = true;
             }

@@ -79,7 +79,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 if ((this.serverURLIsFolder != value))
                 {
                     this.serverURLIsFolder = value;
-                    this.OnPropertyChanged(this, new PropertyChangedEventArgs("IsServerURLaFolder"));
+                    this.OnPropertyChanged(this, new PropertyChangedEventArgs("ServerURLIsFolder"));
                 }
             }
         }

@@ -105,8 +105,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 if (this.userName != value)
                 {
                     this.userName = value;
-                    // The event name "Username" differs in case from the property name UserName.
-                    OnPropertyChanged(this, new PropertyChangedEventArgs("Username"));
+                    OnPropertyChanged(this, new PropertyChangedEventArgs("UserName"));
                 }
             }
         }

@@ -623,9 +623,13 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       atml.TestResult = new TestResult[1];
       atml.TestResult[0] = new TestResult();
 
-      RealTimeSequenceDefinitionApi.RealTimeSequence seq = new RealTimeSequenceDefinitionApi.RealTimeSequence(this.SequencePath, false);
       atml.TestResult[0].ID = "ID_" + Guid.NewGuid().ToString();
-      atml.TestResult[0].name = seq.Variables.ReturnType.Identifier;
+      try
+      {
+        RealTimeSequenceDefinitionApi.RealTimeSequence seq = new RealTimeSequenceDefinitionApi.RealTimeSequence(this.SequencePath, false);
+        atml.TestResult[0].name = seq.Variables.ReturnType.Identifier;
+      }
+      catch { } // A file that cannot be read (the call's error says why) leaves the result unnamed.
       atml.TestResult[0].TestData = new TestResultTestData();
       atml.TestResult[0].TestData.Item = new Atml.Value(Output).Item;
 

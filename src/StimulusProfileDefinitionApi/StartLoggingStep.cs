@@ -463,7 +463,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 
         /// <summary>
         /// Relative paths are resolved against baseDir. With timestamp, a placeholder pattern goes
-        /// before the extension, e.g. "C:\R\Log File.tdms" becomes "C:\R\Log File
+        /// before the extension, e.g. "/R/Log File.tdms" becomes "/R/Log File
         /// ({Month}-{Day}-{Year}-{Hour}-{Minute}-{Second}).tdms"; the logging service fills it in.
         /// </summary>
         private static string GenerateBaseFilePath(string path, string baseDir, bool timestamp)
@@ -479,7 +479,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 // that case.
                 if (sb.Length > 0)
                 {
-                    sb.Append(@"\");
+                    sb.Append(Path.DirectorySeparatorChar);
                 }
                 sb.Append(Path.GetFileNameWithoutExtension(path));
                 sb.Append(@" ({Month}-{Day}-{Year}-{Hour}-{Minute}-{Second})");

@@ -327,7 +327,18 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       {
          TestExecutionContext context;
          TestResults result;
-         InitializeExecution(GatewayIP, UUTSerialNumber, out context, out result);
+         try
+         {
+            InitializeExecution(GatewayIP, UUTSerialNumber, out context, out result);
+         }
+         catch (Exception exc)
+         {
+            // Nothing ran and no results file is written (an unsaved profile has no folder for
+            // it): the run ends at once with the error.
+            ResetState();
+            CompletionMethod(new TestExecutionContext(GatewayIP, null, null, UUTSerialNumber), exc, false, asyncOp);
+            return null;
+         }
 
          Exception exception = null;
          bool pauseSet = false;

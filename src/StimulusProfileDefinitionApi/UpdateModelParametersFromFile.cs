@@ -221,12 +221,12 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         public override CompilationEvent[] CheckForErrors()
         {
             List<CompilationEvent> events = new List<CompilationEvent>();
-            // Throws if FilePath is null, before the null check below; a path with no dot gives
-            // the whole path as the extension, e.g. "params" yields "params".
-            String extension = FilePath.Substring(FilePath.LastIndexOf('.') + 1);
-            // .m files are not parsed here, only checked for existence; every other extension is
-            // parsed with the chosen delimiter.
-            if (extension == "m")
+            // A path with no dot gives the whole path as the extension, e.g. "params" yields
+            // "params".
+            String extension = String.IsNullOrEmpty(FilePath) ? String.Empty : FilePath.Substring(FilePath.LastIndexOf('.') + 1);
+            // .m files and an empty path are not parsed here, only checked for existence; every
+            // other extension is parsed with the chosen delimiter.
+            if (extension == "m" || String.IsNullOrEmpty(FilePath))
             {
                 if (String.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
                 {

@@ -1,10 +1,12 @@
 // Stand-in for the data logging service of the test system's gateway client API and its
 // logging specification classes. A session records its specification while it runs; stopping
 // it writes the log file, a text file that lists the file's properties, channel groups and
-// channels (the real service writes TDMS data). A session with temporary log files (a remote
+// channels (the real service writes TDMS data), under its path with the {Month} ... {Second}
+// fields filled from the session's start. A session with temporary log files (a remote
 // target) writes into the gateway's own folder, from which DownloadLogFiles copies.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using NationalInstruments.VeriStand.ClientAPI.Logging;
@@ -24,6 +26,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
     {
         internal const int NoSession = -307865;
         private readonly Dictionary<string, DataLoggingSpecification> running = new Dictionary<string, DataLoggingSpecification>();
+        private readonly Dictionary<string, DateTime> started = new Dictionary<string, DateTime>();
         private readonly Dictionary<string, string[]> stopped = new Dictionary<string, string[]>();
         private readonly string targetFolder = Path.Combine(Path.GetTempPath(), "gateway-logs", Guid.NewGuid().ToString());
 
@@ -36,6 +39,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
                     return new Error(unchecked((uint)NoSession - 1), configurationName, "The logging session is in use.");
                 }
                 running.Add(configurationName, specification);
+                started[configurationName] = DateTime.Now;
             }
             return Error.NoError;
         }
@@ -48,6 +52,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
         public Error StopDataLoggingSession(string configurationName, bool clearSession, out string[] logFiles)
         {
             DataLoggingSpecification specification;
+            DateTime start;
             lock (running)
             {
                 logFiles = new string[0];
@@ -56,13 +61,19 @@ namespace NationalInstruments.VeriStand.ClientAPI
                     return new Error(unchecked((uint)NoSession), configurationName, "No logging session runs.");
                 }
                 running.Remove(configurationName);
+                start = started[configurationName];
             }
             TdmsLogFile file = specification.LogFile;
             string path = file.Path;
+            foreach (var field in new[] { "Month:MM", "Day:dd", "Year:yyyy", "Hour:HH", "Minute:mm", "Second:ss" })
+            {
+                string[] parts = field.Split(':');
+                path = path.Replace("{" + parts[0] + "}", start.ToString(parts[1], CultureInfo.InvariantCulture));
+            }
             if (specification.CreateTemporaryLogFiles)
             {
                 Directory.CreateDirectory(targetFolder);
-                path = Path.Combine(targetFolder, Path.GetFileName(file.Path));
+                path = Path.Combine(targetFolder, Path.GetFileName(path));
                 logFiles = new[] { Path.GetFileName(path) };
             }
             else

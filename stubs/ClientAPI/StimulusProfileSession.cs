@@ -3,7 +3,8 @@
 // that runs compiled sequences is not rebuilt: once deployed, the session completes each call
 // in turn (10 ms each, held while paused) with the return value the called sequence declares
 // (read from its file, or from the zip package of a remote call), or with the value a caller set
-// in ReturnValues for that sequence file; then the session completes. Stop and Abort complete
+// in ReturnValues for that sequence file, or fails it with an error when the sequence cannot be
+// loaded; then the session completes. Stop and Abort complete
 // the calls still open as aborted.
 using System;
 using System.Collections.Generic;
@@ -219,7 +220,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
             }
             foreach (SequenceControl sequence in sequences)
             {
-                CompleteOnce(sequence, null, true);
+                CompleteOnce(sequence, null, true, Error.NoError);
             }
             SessionComplete?.Invoke(this, EventArgs.Empty);
             return Error.NoError;
@@ -238,7 +239,18 @@ namespace NationalInstruments.VeriStand.ClientAPI
                 {
                     return;
                 }
-                CompleteOnce(sequence, ReturnValueOf(sequence.Call), false);
+                DataValue returnValue;
+                try
+                {
+                    returnValue = ReturnValueOf(sequence.Call);
+                }
+                catch (Exception e)
+                {
+                    // A sequence that cannot be loaded fails its call with the error.
+                    CompleteOnce(sequence, null, false, new Error(e));
+                    continue;
+                }
+                CompleteOnce(sequence, returnValue, false, Error.NoError);
             }
             lock (sync)
             {
@@ -251,7 +263,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
             SessionComplete?.Invoke(this, EventArgs.Empty);
         }
 
-        private void CompleteOnce(SequenceControl sequence, DataValue returnValue, bool aborted)
+        private void CompleteOnce(SequenceControl sequence, DataValue returnValue, bool aborted, Error error)
         {
             lock (sequence)
             {
@@ -261,7 +273,7 @@ namespace NationalInstruments.VeriStand.ClientAPI
                 }
                 sequence.Completed = true;
             }
-            sequence.Complete(returnValue, aborted, Error.NoError);
+            sequence.Complete(returnValue, aborted, error);
         }
 
         private static DataValue ReturnValueOf(SequenceCallInfo call)

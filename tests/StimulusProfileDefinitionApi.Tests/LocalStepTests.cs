@@ -93,14 +93,26 @@ namespace StimulusProfileDefinitionApi.Tests
         [Fact]
         public void CommandShellKeepsTheOutputAndReportsAMissingProgram()
         {
-            var results = RunSteps(
+            var profile = new StimulusProfile { StopExecutionOnFail = false };
+            profile.Main.Steps = new ActionStep[]
+            {
                 new CommandShell { FileName = "sh", Arguments = "-c \"echo out; echo err 1>&2\"", WaitToComplete = true, RedirectStandardOutput = true, RedirectStandardError = true },
-                new CommandShell { FileName = InDir("no-such-program"), WaitToComplete = true });
+                new CommandShell { FileName = InDir("no-such-program"), WaitToComplete = true },
+                // The timeout decides even while the output is redirected.
+                new CommandShell { FileName = "sh", Arguments = "-c \"sleep 5; echo done\"", WaitToComplete = true, WaitToCompleteTimeout = 1000, RedirectStandardOutput = true },
+            };
+            profile.SaveStimulusProfile(InDir("profile.nivsstimprof"));
+            RunTests.Run(profile, "localhost");
+            var watch = Stopwatch.StartNew();
+            // A second run keeps only its own captured text.
+            var results = RunTests.StepResults(RunTests.Run(profile, "localhost").ResultFile);
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(4));
             Assert.Equal("Passed", RunTests.Outcome(results[0]));
             Assert.Equal("out", ParameterText(results[0], "Redirected Output").Trim());
             Assert.Equal("err", ParameterText(results[0], "Redirected Error").Trim());
             Assert.Equal("Failed", RunTests.Outcome(results[1]));
             Assert.NotEmpty(results[1].Element(Results + "Outcome").Attribute("qualifier").Value);
+            Assert.Equal("Failed", RunTests.Outcome(results[2]));
         }
 
         [Fact]
@@ -152,6 +164,17 @@ namespace StimulusProfileDefinitionApi.Tests
 
                 RunSteps(at(download(OverwriteExistingFileBehavior.Overwrite, false)));
                 Assert.Equal("new a", File.ReadAllText(Path.Combine(target, "a.txt")));
+
+                // An upload keeps the server's file in Skip mode and goes beside it in Unique mode.
+                File.WriteAllText(Path.Combine(target, "a.txt"), "local a");
+                Func<OverwriteExistingFileBehavior, FTPUpload> upload = mode => new FTPUpload(server.Url)
+                {
+                    UserName = "tester", Password = "secret", Source = Path.Combine(target, "a.txt"), OverwriteExistingFileBehavior = mode,
+                };
+                results = RunSteps(upload(OverwriteExistingFileBehavior.Skip), upload(OverwriteExistingFileBehavior.Unique));
+                Assert.Equal(new[] { "Passed", "Passed" }, results.Select(RunTests.Outcome));
+                Assert.Equal("new a", File.ReadAllText(Path.Combine(served, "a.txt")));
+                Assert.Equal("local a", File.ReadAllText(Path.Combine(served, "a_1.txt")));
             }
             var step1 = new FTPDownload { Filter = "ok" };
             Assert.Throws<ArgumentException>(() => step1.Filter = "(");

@@ -102,9 +102,13 @@ namespace StimulusProfileDefinitionApi.Tests
 
             File.Delete(InDir("macro.nivsmacro"));
             File.Delete(InDir("Check.nivsseq"));
+            File.WriteAllText(InDir("params.txt"), "a\t1\nb\t{x} * 2\n");
             var events = profile.CheckForErrors().Where(e => e.EventType == CompilationEventType.Error).ToArray();
             Assert.Contains(events, e => e.Code == CompilationEventCode.MacroFileNotFound && e.Message.Contains("macro.nivsmacro"));
             Assert.Contains(events, e => e.Code == CompilationEventCode.SequenceFileDoesNotExist || e.Code == CompilationEventCode.TopLevelSequenceFileDoesNotExist);
+            // A parse error's text comes out as written, braces and all.
+            Assert.Contains(events, e => e.Code == CompilationEventCode.ModelParameterFileParseError && e.Message.Contains("Line 2") && e.Message.Contains("{"));
+            Assert.Equal(CompilationEventCode.InvalidMFilePath, new UpdateModelParametersFromFile().CheckForErrors().Single().Code);
         }
     }
 }

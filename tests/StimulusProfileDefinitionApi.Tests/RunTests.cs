@@ -72,7 +72,7 @@ namespace StimulusProfileDefinitionApi.Tests
                 new SendWorkspaceToolMessageStep(InDir("tool.vi"), "read", "x", 100),
                 new SendProjectCommandStep(VeriStandProjectCommand.Deploy),
                 new MacroPlayerStep(InDir("macro.nivsmacro"), PlayModeEnum.RealTime),
-                new StartLoggingStep("log", "run.tdms", 10),
+                new StartLoggingStep("log", "run.tdms", 10) { TimestampFile = true },
                 new StopLoggingStep("log"),
             };
             profile.CleanUp.Steps = new ActionStep[] { new CloseWorkspaceStep(), new CloseProjectStep() };
@@ -87,7 +87,11 @@ namespace StimulusProfileDefinitionApi.Tests
             // A group lasts until its last step ends.
             var main = XDocument.Load(completed.ResultFile).Descendants(Results + "TestGroup").ElementAt(1);
             Assert.Equal(main.Elements(Results + "Test").Last().Attribute("endDateTime").Value, main.Attribute("endDateTime").Value);
-            Assert.True(File.Exists(Path.Combine(dir, "Results", "UUT-1", "run.tdms")));
+            // The timestamped log file lies in the UUT folder with its fields filled.
+            string logFile = tests[6].Descendants(Results + "Reference").Single().Attribute("uri").Value;
+            Assert.Matches(@"^run \(\d\d-\d\d-\d{4}-\d\d-\d\d-\d\d\)\.tdms$", Path.GetFileName(logFile));
+            Assert.Equal(Path.Combine(dir, "Results", "UUT-1"), Path.GetDirectoryName(logFile));
+            Assert.True(File.Exists(logFile));
             Assert.Equal(StepExecutionState.Idle, profile.State);
         }
     
@@ -185,6 +189,31 @@ namespace StimulusProfileDefinitionApi.Tests
             Assert.Equal(new[] { "Failed", "Failed", "Passed", "Aborted", "Failed" }, Outcomes(aborted.ResultFile));
             Assert.Equal(new[] { "Failed", "Aborted", "Failed" }, XDocument.Load(aborted.ResultFile).Descendants(Results + "TestGroup").Select(Outcome));
             Assert.Equal("Aborted", RunOutcome(aborted.ResultFile));
+        }
+
+        [Fact]
+        public void UnsavedProfileAndMissingSequenceEndThroughTheCompletion()
+        {
+            var profile = new StimulusProfile();
+            profile.Main.Steps = new ActionStep[] { new RealTimeSequenceCallStep(InDir("gone.nivsseq")) };
+            profile.CleanUp.Steps = new ActionStep[] { new CommandShell { FileName = "true", WaitToComplete = true } };
+            ExecuteCompletedEventArgs unsaved = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                EventHandler<ExecuteCompletedEventArgs> onCompleted = (s, e) => { unsaved = e; done.Set(); };
+                profile.ExecuteCompleted += onCompleted;
+                profile.ExecuteAsync("localhost", "UUT-1");
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)), "the run did not complete");
+                profile.ExecuteCompleted -= onCompleted;
+            }
+            Assert.NotNull(unsaved.Error);
+            Assert.Null(unsaved.ResultFile);
+
+            // Saved, it runs again: the call of the missing file fails with the error and CleanUp runs.
+            profile.SaveStimulusProfile(InDir("profile.nivsstimprof"));
+            var tests = StepResults(Run(profile, "localhost").ResultFile);
+            Assert.Equal(new[] { "Failed", "Passed" }, tests.Select(Outcome));
+            Assert.StartsWith("Error: ", tests[0].Element(Results + "Outcome").Attribute("qualifier").Value);
         }
 
         [Fact]
