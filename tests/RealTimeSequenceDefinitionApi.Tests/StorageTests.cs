@@ -93,7 +93,7 @@ namespace RealTimeSequenceDefinitionApi.Tests
         {
             var cases = new[]
             {
-                Tuple.Create("a\t1\nb 2\n", "delimiter"),
+                Tuple.Create("a\t1\nb 2\n", "Line 2 of the parameter file does not use the delimiter"),
                 Tuple.Create("a\t1\t2\n", "too many fields"),
                 Tuple.Create("1a\t1\n", "illegal name"),
                 Tuple.Create("t\tseqtime()\n", "seqtime"),
