@@ -304,7 +304,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                }
                catch (Exception e) when (e is FormatException || e is OverflowException)
                {
-                  throw new FormatException(string.Format(CultureInfo.CurrentCulture, Properties.Resources.InvalidFaultStateAt, csv.CurrentRecordIndex, faultChannels[i].FaultStateIndex));
+                  throw new SequenceFileParseException(string.Format(CultureInfo.CurrentCulture, Properties.Resources.InvalidFaultStateAt, csv.CurrentRecordIndex, faultChannels[i].FaultStateIndex));
                }
                try
                {

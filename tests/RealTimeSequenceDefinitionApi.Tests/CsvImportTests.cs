@@ -51,6 +51,7 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 Tuple.Create("timestamp,#EXP(;0.5;0)#Speed\n0,1\n", "expected value"),
                 Tuple.Create("timestamp,#EXP(0.5;0.5;0)x#Speed\n0,1\n", "expected value"),
                 Tuple.Create("timestamp,#EXP(0.5;0.25;0.5)#Speed\n0,1\n", "expected value"),
+                Tuple.Create("timestamp,#FLT_STATE#Brake,#FLT_VALUE#Brake\n0,256,1\n", "The fault state in row 0, column 1 is not valid."),
             };
             foreach (var c in cases)
             {
@@ -59,9 +60,6 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 Assert.IsType<SequenceFileParseException>(error);
                 Assert.Contains(c.Item2, error.Message);
             }
-            // A fault state outside a byte gives the same message as any other bad state.
-            var fault = Assert.Throws<FormatException>(() => new RealTimeSequence(Write("fault.csv", "timestamp,#FLT_STATE#Brake,#FLT_VALUE#Brake\n0,256,1\n")));
-            Assert.Equal("The fault state in row 0, column 1 is not valid.", fault.Message);
         }
     }
 }
