@@ -4,8 +4,7 @@
 // in turn (10 ms each, held while paused) with the return value the called sequence declares
 // (read from its file, or from the zip package of a remote call), or with the value a caller set
 // in ReturnValues for that sequence file, or fails it with an error when the sequence cannot be
-// loaded; then the session completes. Stop and Abort complete
-// the calls still open as aborted.
+// loaded; then the session completes. Stop and Abort complete the calls still open as aborted.
 using System;
 using System.Collections.Generic;
 using System.IO;
