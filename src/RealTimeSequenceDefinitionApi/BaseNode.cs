@@ -772,15 +772,11 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                         break;
                     }
                 }
-                else
+                // A child that does not match, of type T or not, is searched below.
+                returnValue = node.FindRecursive(predicate);
+                if (returnValue != null)
                 {
-                    // The search descends only into children that are not of type T. A
-                    // matching-type child that fails the predicate is not searched below.
-                    returnValue = node.FindRecursive(predicate);
-                    if (returnValue != null)
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
             return returnValue;

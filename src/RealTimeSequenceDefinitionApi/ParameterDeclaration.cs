@@ -133,15 +133,13 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 				{
 					throw new ArgumentNullException("value");
 				}
-				// The handler is removed from the old object before the equality check, so
-				// re-assigning the same instance drops its forwarding. Only a different instance
-				// is re-subscribed.
-				if(defaultAssignment != null)
-				{
-					defaultAssignment.PropertyChanged -= PropertyChangedForwardingDefaultAssignment;
-				}
+				// Assigning the same instance again changes nothing, so forwarding goes on.
 				if(defaultAssignment != value)
 				{
+					if(defaultAssignment != null)
+					{
+						defaultAssignment.PropertyChanged -= PropertyChangedForwardingDefaultAssignment;
+					}
 					defaultAssignment = value;
 					defaultAssignment.PropertyChanged += PropertyChangedForwardingDefaultAssignment;
 					base.OnPropertyChanged(this, new PropertyChangedEventArgs("DefaultAssignment"));

@@ -76,6 +76,8 @@ namespace RealTimeSequenceDefinitionApi.Tests
             Assert.IsType<DoWhileLoop>(loaded.Code.Main.Body.Statements[2]);
             Assert.Equal("start at zero", ((Comment)loaded.Code.Setup.Body.Statements[0]).Text);
             Assert.Equal(new[] { 4L, 5L, 6L }, ((I64ValueArray)loaded.Variables.LocalVariables.Variables[2].DefaultValue).Value);
+            // The search goes below children that fail the predicate, whatever their type.
+            Assert.IsType<StopTask>(loaded.FindRecursive<BaseNode>(n => n is StopTask));
         }
     
         [Fact]
@@ -91,6 +93,12 @@ namespace RealTimeSequenceDefinitionApi.Tests
                 declaration.Channel.Channel = "Aliases/Other";
                 Assert.Equal(new[] { "Channel" }, changes);
             }
+            var parameter = new ParameterDeclaration("load", new DoubleValue(0), EvaluationMethod.ByReference);
+            parameter.DefaultAssignment = parameter.DefaultAssignment;
+            var parameterChanges = new List<string>();
+            parameter.PropertyChanged += (s, e) => parameterChanges.Add(e.PropertyName);
+            parameter.DefaultAssignment.Channel = "Aliases/Other";
+            Assert.Equal(new[] { "DefaultAssignment" }, parameterChanges);
         }
 
         [Fact]

@@ -39,8 +39,13 @@ namespace RealTimeSequenceDefinitionApi.Tests
             top.SaveSequence(topPath);
 
             string zipPath = Path.Combine(dir, "out", "top.zip");
+            string staging = Path.Combine(Path.GetTempPath(), "NIVS_ZipDists");
+            Directory.CreateDirectory(staging);
+            string[] stagedBefore = Directory.GetDirectories(staging);
             Uri topPart = Zip.CreateSequenceZipDistribution(topPath, zipPath);
             Assert.Equal("/Top.nivsseq", topPart.ToString());
+            // The staged copies are not left behind.
+            Assert.DoesNotContain(Directory.GetDirectories(staging).Except(stagedBefore), d => Directory.Exists(Path.Combine(d, "Top")));
 
             string extracted = Path.Combine(dir, "extracted");
             Directory.CreateDirectory(extracted);

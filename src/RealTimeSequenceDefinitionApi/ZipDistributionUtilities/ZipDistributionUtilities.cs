@@ -80,6 +80,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.ZipDistrib
                     package.CreateRelationship(part.Uri, TargetMode.Internal, relationshipType);
                 }
             }
+            // The staged copies are in the zip now, so their GUID folder goes.
+            Directory.Delete(Path.GetDirectoryName(nivsZipPath), true);
             return topLevelRelativePath;
         }
 
