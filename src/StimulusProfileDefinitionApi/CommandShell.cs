@@ -252,9 +252,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 process.StartInfo.RedirectStandardError = RedirectStandardError;
                 process.StartInfo.RedirectStandardOutput = RedirectStandardOutput;
 
-                // Redirection requires UseShellExecute false; otherwise the framework default is
-                // left in place.
-                if(RedirectStandardError || RedirectStandardOutput)
+                // Redirection and a hidden window require UseShellExecute false; otherwise the
+                // framework default is left in place.
+                if(RedirectStandardError || RedirectStandardOutput || HideCommandShellWindow)
                 {
                     process.StartInfo.UseShellExecute = false;
                 }

@@ -418,14 +418,16 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                     contentStrBuilder.Append("\n");
                     line = reader.ReadLine();
                 }
-                // Drops the trailing newline added after the last line. An empty listing makes
-                // LastIndexOf return -1, so Remove throws and the caught exception is rethrown to
-                // the caller.
-                contentStrBuilder.Remove(contentStrBuilder.ToString().LastIndexOf('\n'), 1);
+                // Drops the trailing newline added after the last line. An empty listing has none
+                // and gives no names.
+                if (contentStrBuilder.Length > 0)
+                {
+                    contentStrBuilder.Remove(contentStrBuilder.ToString().LastIndexOf('\n'), 1);
+                }
                 webResponse.Close();
                 reader.Close();
                 request.Abort();
-                return contentStrBuilder.ToString().Split(new char[] {
+                return contentStrBuilder.Length == 0 ? new string[0] : contentStrBuilder.ToString().Split(new char[] {
                             '\n'});
             }
             catch (System.Exception )
@@ -518,7 +520,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             {
                 request = this.EstablishFTPConnection(WebRequestMethods.Ftp.UploadFile, new System.Uri((("ftp://" + this.serverURL) + "/") + fileNameOnServer));
                 writer = request.GetRequestStream();
-                fileStream = new FileStream(filePath, FileMode.Open);
+                fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 byte[] buffer = new byte[this.BufferLength];
                 int bytesRead = 0;
                 do

@@ -204,7 +204,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
     {
       lock (this.sessionLock)
       {
-        OnExecuteStepCompleted(GetResult(e.ReturnValue, e.Aborted, this.startTime, e.Error));
+        // A session cleared by an undeploy has completed the step already.
+        if (this.session != null)
+        {
+          OnExecuteStepCompleted(GetResult(e.ReturnValue, e.Aborted, this.startTime, e.Error));
+        }
       }
     }
 
@@ -236,6 +240,12 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
           this.session.Undeploy();
         }
         this.session = null;
+        this.wksp = null;
+      }
+      else if (this.wksp != null)
+      {
+        // No session was made, or an undeploy cleared it: the handler goes all the same.
+        this.wksp.OnSystemStateChange -= wksp_OnSystemStateChange;
         this.wksp = null;
       }
 

@@ -283,7 +283,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 StoreResultData(result, startTime, DateTime.Now);
                 OnExecuteStepCompleted(result);
                 // The step is complete: later completions of the session must not complete it
-                // again, and Finalize skips detaching because session is null by then.
+                // again, and Finalize has only the workspace handler left to detach.
                 foreach (string s in session.SequenceNames)
                 {
                     session.GetSequence(s).SequenceComplete -= new DOnSequenceComplete(SequenceCompleted);
@@ -322,6 +322,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         {
             lock (sessionLock)
             {
+                // A session cleared by an undeploy or by Finalize has completed the step already.
+                if (session == null)
+                {
+                    return;
+                }
                 // Runs under the same lock as SequenceCompleted, so no result is added while the
                 // array is copied.
                 result.Items = seqResults.ToArray();
@@ -366,12 +371,12 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             {
                 string name = (sender as ISequenceControl).Name;
                 DataValue returnVal = e.ReturnValue;
-                // Throws KeyNotFoundException if the sender's name was not registered in
-                // InitializeStep.
-                RealTimeSequenceCallStep call = qualifiedNameTable[name];
                 // seqResults is null once Finalize has run, so a late completion event is dropped.
                 if (seqResults != null)
                 {
+                    // Throws KeyNotFoundException if the sender's name was not registered in
+                    // InitializeStep.
+                    RealTimeSequenceCallStep call = qualifiedNameTable[name];
                     Atml.Test result = call.GetResult(returnVal, e.Aborted, startTime, e.Error);
                     lock (seqResults)
                     {
@@ -406,6 +411,11 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 {
                     session.Undeploy();
                 }
+            }
+            else if (wksp != null)
+            {
+                // No session was made, or an undeploy cleared it: the handler goes all the same.
+                wksp.OnSystemStateChange -= new DOnSystemStateChange(wksp_OnSystemStateChange);
             }
             // Clearing these fields under the lock makes any handler still in flight see null and
             // skip its work.

@@ -614,9 +614,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             resultPayload.Parameters[0] = new Atml.Parameter();
             resultPayload.Parameters[0].ID = Id + ".LogFile";
             resultPayload.Parameters[0].name = "Log File";
-            // Reports the unresolved FilePath, not the rooted and timestamped path that was
-            // actually used.
-            resultPayload.Parameters[0].Reference = new Atml.Document(filePath);
+            // Reports the rooted path that was used.
+            resultPayload.Parameters[0].Reference = new Atml.Document(resultfile);
             OnExecuteStepCompleted(resultPayload);
         }
 

@@ -164,7 +164,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             // Concrete ActionStep subclasses only, with no nested StepGroup subclasses; index may
             // equal Children.Count to append at the end.
             return type.IsSubclassOf(typeof(ActionStep))
-                && !type.IsSubclassOf(typeof(StepGroup))
+                && !typeof(StepGroup).IsAssignableFrom(type)
                 && !type.IsAbstract
                 && index >= 0
                 && index <= base.Children.Count;

@@ -893,10 +893,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
          OnSerializing();
          try
          {
-            string error;
-            // The serializer's error text is not checked here, so a failed save does not throw
-            // from this method.
-            serializer.SerializeTo(file, this, out error);
+            // A failed save throws from this method.
+            serializer.SerializeTo(file, this);
          }
          finally
          {

@@ -132,9 +132,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                         // combine the individual file errors into the overall error.
                         for (int i = 0; i < tempFilePaths.Length; i++)
                         {
-                            // The paths from the target are made local so the reported parameters
-                            // point at the downloaded copies.
-                            tempFilePaths[i] = Path.Combine(downloadFolder, tempFilePaths[i]);
+                            // The paths from the target, relative or absolute, are made local so the
+                            // reported parameters point at the downloaded copies.
+                            tempFilePaths[i] = Path.Combine(downloadFolder, Path.GetFileName(tempFilePaths[i]));
                             // The individual errors are merged in, so a single failed file marks
                             // the whole step as failed.
                             IError |= individualFileErrors[i];

@@ -75,18 +75,24 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 			}
 
 			// Several readers can wake on one signal; the one that gets the lock second may find
-			// both queues empty, and Dequeue would then throw.
+			// both queues empty, and then waits for the next message.
 			if (!(timedout = !notifier.WaitOne(Timeout)))
+			{
+				bool taken;
 				// One of the threads was signalled that a message is available.
 				lock (syncRoot)
 				{
 					// Stream from the message queue to the wait queue.
 					while (messageQueue.Count > 0) waitQueue.Enqueue(messageQueue.Dequeue());
-					Message = waitQueue.Dequeue();
+					taken = waitQueue.Count > 0;
+					Message = taken ? waitQueue.Dequeue() : default(T);
 					// Reset happens inside the lock after draining, so a post made during the
 					// drain is picked up in this batch.
 					notifier.Reset();
 				}
+				if (!taken)
+					return ReadMessage(Timeout, out Message);
+			}
 			else
 				// Timed out while waiting for a message.
 				throw new TimeoutException();

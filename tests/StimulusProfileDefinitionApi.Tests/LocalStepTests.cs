@@ -124,6 +124,8 @@ namespace StimulusProfileDefinitionApi.Tests
             File.WriteAllText(Path.Combine(source, "a.txt"), "alpha");
             File.WriteAllText(Path.Combine(source, "b.txt"), "beta");
             File.WriteAllText(Path.Combine(source, "c.log"), "skipped");
+            // A file that another reader holds open is uploaded all the same.
+            using (File.OpenRead(Path.Combine(source, "a.txt")))
             using (var server = new FtpServer(served))
             {
                 var results = RunSteps(

@@ -91,6 +91,8 @@ namespace StimulusProfileDefinitionApi.Tests
             Assert.Equal("close", loaded.CleanUp.Steps[0].Description);
             Assert.False(loaded.StopExecutionOnFail);
             Assert.Equal("every step", loaded.Description);
+            // A save that cannot be written throws.
+            Assert.Throws<DirectoryNotFoundException>(() => loaded.SaveStimulusProfile(Path.Combine(dir, "missing", "p.nivsstimprof")));
         }
 
         [Fact]
