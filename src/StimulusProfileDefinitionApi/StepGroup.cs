@@ -121,8 +121,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         {
             base.ResetState();
 
-            // Resets every direct child; nested groups cannot occur because
-            // IsChildTypeInsertableAt refuses StepGroup subclasses.
+            // Resets every direct child; a nested plain group resets its own children in turn.
             foreach (ActionStep step in this.Steps)
             {
                 step.ResetState();
@@ -161,10 +160,10 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// <returns> True if the node can be inserted, false if not.</returns>
         internal override bool IsChildTypeInsertableAt(int index, Type type)
         {
-            // Concrete ActionStep subclasses only, with no nested StepGroup subclasses; index may
-            // equal Children.Count to append at the end.
+            // Concrete ActionStep subclasses only: a plain StepGroup may nest, its subclasses (the
+            // Setup, Main and CleanUp groups) may not; index may equal Children.Count to append.
             return type.IsSubclassOf(typeof(ActionStep))
-                && !typeof(StepGroup).IsAssignableFrom(type)
+                && !type.IsSubclassOf(typeof(StepGroup))
                 && !type.IsAbstract
                 && index >= 0
                 && index <= base.Children.Count;

@@ -62,6 +62,7 @@ namespace StimulusProfileDefinitionApi.Tests
                 new FTPDownload { ServerURL = "127.0.0.1:2121/data.csv", Destination = dir, Filter = ".*", Description = "get" },
                 new FTPUpload { ServerURL = "127.0.0.1:2121", Source = InDir("params.txt"), SSL = false },
                 new CloseWorkspaceStep(),
+                new StepGroup("Inner") { Steps = new ActionStep[] { new CloseWorkspaceStep() } },
             };
             profile.CleanUp.Steps = new ActionStep[] { new CloseProjectStep { Description = "close" } };
             return profile;
