@@ -231,13 +231,19 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
     /// </summary>
     internal override void Finalize(TestExecutionContext context)
     {
-      if (this.session != null)
+      // Read under the lock, so an undeploy handler still at work has cleared the session by then.
+      IStimulusProfileSession openSession;
+      lock (this.sessionLock)
       {
-        this.session.get_Sequence(this.session.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
+        openSession = this.session;
+      }
+      if (openSession != null)
+      {
+        openSession.get_Sequence(openSession.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
         this.wksp.OnSystemStateChange -= wksp_OnSystemStateChange;
-        if (this.session.Deployed == true)
+        if (openSession.Deployed == true)
         {
-          this.session.Undeploy();
+          openSession.Undeploy();
         }
         this.session = null;
         this.wksp = null;

@@ -396,20 +396,26 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         internal override void Finalize(TestExecutionContext context)
         {
             // Handlers are removed before undeploying so the teardown does not raise completion
-            // events into this step.
-            if (session != null)
+            // events into this step. The session is read under the lock, so an undeploy handler
+            // still at work has cleared it by then.
+            IStimulusProfileSession openSession;
+            lock (sessionLock)
             {
-                foreach (string s in session.SequenceNames)
+                openSession = session;
+            }
+            if (openSession != null)
+            {
+                foreach (string s in openSession.SequenceNames)
                 {
-                    var seq = session.GetSequence(s);
+                    var seq = openSession.GetSequence(s);
                     seq.SequenceComplete -= new DOnSequenceComplete(SequenceCompleted);
                 }
-                session.SessionComplete -= new DOnSessionComplete(SessionCompleted);
+                openSession.SessionComplete -= new DOnSessionComplete(SessionCompleted);
                 wksp.OnSystemStateChange -= new DOnSystemStateChange(wksp_OnSystemStateChange);
 
-                if (session.Deployed)
+                if (openSession.Deployed)
                 {
-                    session.Undeploy();
+                    openSession.Undeploy();
                 }
             }
             else if (wksp != null)
