@@ -257,7 +257,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
             // This flag is set for every channel reference. The other bits depend on what the
             // compiler knows about the channel.
-            flags |= 8192L;
+            flags |= Compiler.FlagEuChannel;
 
             int dataIndex = -1, faultIndex = -1;
             // For an unknown channel the indices stay -1 and only the base flag is set, but the
@@ -272,13 +272,13 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 }
                 if (ChannelType == ChannelSizeType.Vector)
                 {
-                    flags |= 16L;
-                    flags |= 32L;
+                    flags |= Compiler.FlagArray;
+                    flags |= Compiler.FlagInlineArray;
                 }
                 if (compiler.IsChannelFaultable(this.Channel.Channel))
-                    flags |= 256L;
+                    flags |= Compiler.FlagFaultable;
                 if (!compiler.IsChannelWritable(this.Channel.Channel))
-                    flags |= 4096L;
+                    flags |= Compiler.FlagReadOnly;
                 dataIndex = compiler.GetChannelDataIndex(this.Channel.Channel);
                 faultIndex = compiler.GetChannelFaultIndex(this.Channel.Channel);
             }

@@ -771,7 +771,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                         // The element temp takes the type of the array's element, which comes from
                         // arrayInfo.type. It is created before the index is compiled, so it is
                         // allocated ahead of any temps the index makes.
-                        long destination = compiler.RequestTempVariable(out tmpDest, tempDataType.Type, tempDataType.Size, 1, tempDataType);
+                        long destination = compiler.RequestTempVariable(out tmpDest, tempDataType.Type, tempDataType.Size, Compiler.FlagReference, tempDataType);
 
                         long indexIndex = Operands[1].CompileExpression(compiler, string.Empty, out indexInfo);
 

@@ -131,7 +131,7 @@ using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 				// Creation throws ArgumentException when the name already exists in the data
 				// space. That is turned into a redeclaration event, so compilation goes on and
 				// collects further errors.
-				compiler.CreateVariable(arrValue.Type, LoopVariable, arrValue.Size, 1L, arrValue);
+				compiler.CreateVariable(arrValue.Type, LoopVariable, arrValue.Size, Compiler.FlagReference, arrValue);
 			}
 			catch(ArgumentException)
 			{
@@ -151,9 +151,9 @@ using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 			long testVar = compiler.RequestTestVariable(); // used as result of '<' comparison
 			DataSpaceIndexEntry exprInfo;
 			long vecIndex = ArrayExpression.CompileExpression(compiler, String.Empty, out exprInfo);
-			// Flag bit 16 on the expression entry is what this code treats as "is an array".
+			// The array flag on the expression entry is what this code treats as "is an array".
 			// Without it a scalar-array event is reported, but code is still emitted.
-			if((exprInfo.flags & 16L) == 0L)
+			if((exprInfo.flags & Compiler.FlagArray) == 0L)
 				compiler.ReportEvent(CompilationEvent.ScalarArrayExpression(this));
 			long loopVar = compiler.RequestExistingVariable(LoopVariable);
 			DataValue zeroConst = new I64Value(0);

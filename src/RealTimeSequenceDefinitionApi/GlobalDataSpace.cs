@@ -139,13 +139,13 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
 			foreach (DataSpaceIndexEntry entry in ds.index)
 			{
-				// Entries with flag bit 1 get a fixed 24-byte fill instead of their default value;
-				// ParameterDeclaration sets this bit for by-reference and array parameters.
-				if ((entry.flags & 1L) != 0L)
+				// Entries with the reference flag get a fixed 24-byte fill instead of their default
+				// value; ParameterDeclaration sets this bit for by-reference and array parameters.
+				if ((entry.flags & Compiler.FlagReference) != 0L)
 				{
 					result.Write(new byte[] { 0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff },0,24);
 				}
-				else if ((entry.flags & 8192L) == 0L)
+				else if ((entry.flags & Compiler.FlagEuChannel) == 0L)
 				{
 					entry.defaultValue.CopyToStream(ref result);
 					// Pads each default value up to the next multiple of 8 bytes. For example, a

@@ -124,9 +124,9 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
 			DataSpaceIndexEntry Information;
 			long testVar = TestExpression.CompileExpression(compiler, "$__TEST_VARIABLE_NAME__$", out Information);
-			// The test must be a scalar Boolean; an array result, marked by flag bit 16, is
+			// The test must be a scalar Boolean; an array result, marked by the array flag, is
 			// reported as an invalid type.
-			if (Information.type != DataType.Boolean || (Information.flags & 16L) != 0L)
+			if (Information.type != DataType.Boolean || (Information.flags & Compiler.FlagArray) != 0L)
 				compiler.ReportEvent(CompilationEvent.InvalidTestExpressionType(this,TestExpression));
 
 			Instruction branchFalseStatement = Instruction.BranchIfNot(String.Empty, -1, (int)testVar);

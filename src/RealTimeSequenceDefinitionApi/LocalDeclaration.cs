@@ -92,15 +92,15 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
         internal override void AllocateData(Compiler compiler)
         {
-            // Arrays are allocated with their element type and flag bits 48; scalars use their own
-            // type and no flags.
+            // Arrays are allocated with their element type and the array and inline array flags;
+            // scalars use their own type and no flags.
             var type = DefaultValue.Type == DataType.Array ? (DefaultValue as DataValueArray).ChildType : DefaultValue.Type;
-            var flags = DefaultValue.Type == DataType.Array ? 48L : 0L;
+            var flags = DefaultValue.Type == DataType.Array ? Compiler.FlagArray | Compiler.FlagInlineArray : 0L;
             
-            // Flag 4096 marks an imported array; Compile reads it back to skip the default
+            // The read-only flag marks an imported array; Compile reads it back to skip the default
             // assignment.
             if (DefaultValue is ImportedDoubleValueArray)
-                flags |= 4096L;
+                flags |= Compiler.FlagReadOnly;
 
             // An allocation failure is reported as a compilation event rather than thrown, so the
             // other declarations still get allocated.
@@ -128,7 +128,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 var offset = compiler.RequestExistingVariable(Identifier, out entry);
                 // If this is an imported array, then we don't need to write data to it, since it is already being taken from
                 // the data file.
-                if ((entry.flags & 4096L) == 0)
+                if ((entry.flags & Compiler.FlagReadOnly) == 0)
                     compiler.AddInstruction(
                         Instruction.DefaultAssign(string.Empty, (int)offset));
             }

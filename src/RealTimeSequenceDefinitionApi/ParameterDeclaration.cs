@@ -235,17 +235,17 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 			// DefaultValue.Size.
 			DataType dtype = DefaultValue.Type == DataType.ValueArray ? ((DataValueArray)DefaultValue).ChildType : DefaultValue.Type;
 			long flags = 0L;
-			// By-reference parameters and all arrays get flag bit 1 and mark the compilation as
-			// containing faulting variables. The serializer then writes the fixed fill for them
+			// By-reference parameters and all arrays get the reference flag and mark the compilation
+			// as containing faulting variables. The serializer then writes the fixed fill for them
 			// instead of their defaults.
 			if (evaluationMethod == EvaluationMethod.ByReference || DefaultValue.Type == DataType.ValueArray)
 			{
-				flags |= 1L;
+				flags |= Compiler.FlagReference;
 				compiler.SetContainsFaulting(true);
 			}
 
 			if (DefaultValue.Type == DataType.ValueArray)
-				flags |= 48L;
+				flags |= Compiler.FlagArray | Compiler.FlagInlineArray;
 			try
 			{
 				// A duplicate identifier becomes a redeclaration event, so compilation continues.

@@ -82,10 +82,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             // The back branch at the end targets the instruction count taken just before this
             // expression, so every iteration re-evaluates the whole test.
             long clusterIndex = LoopTest.CompileExpression(compiler, "$__TEST_VARIABLE_NAME__$", out entry);
-            // The test must compile to a Boolean, and an entry with flag bit 16 set is also
+            // The test must compile to a Boolean, and an entry with the array flag set is also
             // rejected. Either case is reported as a compilation event, but code generation still
             // continues.
-            if (entry.type != Data.DataType.Boolean || (entry.flags & 16L) != 0) {
+            if (entry.type != Data.DataType.Boolean || (entry.flags & Compiler.FlagArray) != 0) {
                 compiler.ReportEvent(CompilationEvent.InvalidTestExpressionType(this, LoopTest));
             }
 
