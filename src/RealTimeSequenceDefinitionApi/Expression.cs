@@ -1072,9 +1072,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                             
                             // The test result goes into the variable reserved by
                             // RequestTestVariable in AllocateData. That is why AllocateData must
-                            // run before Compile for a Conditional. The name string must match the
-                            // one the compiler uses for that reservation.
-                            long destIndxOp1 = Operands[0].CompileExpression(compiler, "$__TEST_VARIABLE_NAME__$", out destInfoOp1);
+                            // run before Compile for a Conditional.
+                            long destIndxOp1 = Operands[0].CompileExpression(compiler, Compiler.TestVariableName, out destInfoOp1);
                             
                             // The branch target is not known yet, so -1 is a placeholder. It is
                             // patched once the true branch has been emitted.

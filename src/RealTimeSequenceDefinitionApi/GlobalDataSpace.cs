@@ -116,8 +116,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
 			foreach(long ds in DataspaceList)
 			{
-				int i = (int)ds;
-				SerializeDataspace(i, ref result);
+				SerializeDataspace(ds, ref result);
 			}
 		}
 
@@ -131,7 +130,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 				result.Write((int)entry.type);
 				result.Write(entry.offset);
 				result.Write(entry.size);
-				result.Write((long)entry.flags);
+				result.Write(entry.flags);
 				result.Write(entry.faultIndex);
 			}
 

@@ -123,7 +123,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 			compiler.PushChild(Index);
 
 			DataSpaceIndexEntry Information;
-			long testVar = TestExpression.CompileExpression(compiler, "$__TEST_VARIABLE_NAME__$", out Information);
+			long testVar = TestExpression.CompileExpression(compiler, Compiler.TestVariableName, out Information);
 			// The test must be a scalar Boolean; an array result, marked by the array flag, is
 			// reported as an invalid type.
 			if (Information.type != DataType.Boolean || (Information.flags & Compiler.FlagArray) != 0L)

@@ -77,7 +77,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         /// <returns>An equivalent ParameterDeclaration.</returns>
         public static explicit operator ParameterDeclaration(LocalDeclaration node)
         {
-            return new ParameterDeclaration((AbstractDeclaration)node);
+            return new ParameterDeclaration(node);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         /// <returns>An equivalent ChannelReferenceDeclaration.</returns>
         public static explicit operator ChannelReferenceDeclaration(LocalDeclaration node)
         {
-            return new ChannelReferenceDeclaration((AbstractDeclaration)node);
+            return new ChannelReferenceDeclaration(node);
         }
 
         internal override void AllocateData(Compiler compiler)

@@ -81,7 +81,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             DataSpaceIndexEntry entry;
             // The back branch at the end targets the instruction count taken just before this
             // expression, so every iteration re-evaluates the whole test.
-            long clusterIndex = LoopTest.CompileExpression(compiler, "$__TEST_VARIABLE_NAME__$", out entry);
+            long clusterIndex = LoopTest.CompileExpression(compiler, Compiler.TestVariableName, out entry);
             // The test must compile to a Boolean, and an entry with the array flag set is also
             // rejected. Either case is reported as a compilation event, but code generation still
             // continues.
