@@ -186,7 +186,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         /// </summary>
         /// <param name="type">String version of compilation event type</param>
         /// <returns>Actual event type</returns>
-        private static CompilationEventType GetCompilcationEventType(String type)
+        private static CompilationEventType GetCompilationEventType(String type)
         {
             return (CompilationEventType)EnumUtils.EnumValueOf(type, typeof(CompilationEventType));
         }

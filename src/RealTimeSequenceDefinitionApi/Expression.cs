@@ -857,10 +857,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 case Operator.SubsequenceCall:
                     {
                         RealTimeSequenceInfo subSeqInfo;
-                        long destInfoNonDeclared = compiler.FindSequenceByName(Identifier, out subSeqInfo);
+                        long subsequenceIndex = compiler.FindSequenceByName(Identifier, out subSeqInfo);
                         // A negative index means no sequence with this name is known to the
                         // compiler. The call is reported and nothing is emitted.
-                        if (destInfoNonDeclared < 0) // not a declared sequence
+                        if (subsequenceIndex < 0) // not a declared sequence
                         {
                             compiler.ReportEvent(CompilationEvent.AliasDoesNotExist(this));
                             destinationIndex = -1;
@@ -900,9 +900,9 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                                 // storage of its own.
                                 bool argIsLVal = arg.Operation == Operator.Identifier || arg.Operation == Operator.ArrayIndex; 
 
-                                DataSpaceIndexEntry indentifierInfo;
+                                DataSpaceIndexEntry argumentInfo;
                                 
-                                long argIndex = arg.CompileExpression(compiler, string.Empty, out indentifierInfo);
+                                long argIndex = arg.CompileExpression(compiler, string.Empty, out argumentInfo);
 
                                 if (paramType.Type == DataType.Cluster)
                                 {
@@ -965,7 +965,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                             // The order matters. The callee's data space is pushed first, then the
                             // arguments are assigned into it, then Call runs, and ReturnAssign
                             // reads the result back afterwards.
-                            compiler.AddInstruction(Instruction.PushDS(string.Empty, (int)destInfoNonDeclared));
+                            compiler.AddInstruction(Instruction.PushDS(string.Empty, (int)subsequenceIndex));
 
                             // Argument slots are numbered from 2. The numbering is presumably
                             // reserved by the call convention of PushDS, ArgumentAssign, Call and
@@ -978,7 +978,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                                 argCounter++;
                             }
 
-                            compiler.AddInstruction(Instruction.Call(string.Empty, (int)destInfoNonDeclared));
+                            compiler.AddInstruction(Instruction.Call(string.Empty, (int)subsequenceIndex));
 
                             DataSpaceIndexEntry info2 = null;
                             destinationIndex = -1;

@@ -158,24 +158,24 @@ using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 			long loopVar = compiler.RequestExistingVariable(LoopVariable);
 			DataValue zeroConst = new I64Value(0);
 			string name;
-			// Both temporaries are I64 and start at zero. limitVar is used as the running element
-			// index and iteratorVar receives the array size.
-			long limitVar = compiler.RequestTempVariable(out name, zeroConst.Type, zeroConst.Size, 0L, zeroConst);
-			long iteratorVar = compiler.RequestTempVariable(out name, zeroConst.Type, zeroConst.Size, 0L, zeroConst);
+			// Both temporaries are I64 and start at zero. indexVar is used as the running element
+			// index and sizeVar receives the array size.
+			long indexVar = compiler.RequestTempVariable(out name, zeroConst.Type, zeroConst.Size, 0L, zeroConst);
+			long sizeVar = compiler.RequestTempVariable(out name, zeroConst.Type, zeroConst.Size, 0L, zeroConst);
 
 			// The array size is read once, before the first test, so the iteration count is fixed
 			// when the loop starts.
-			compiler.AddInstruction(new Instruction(String.Empty, OpCode.arraysize, (int)iteratorVar, (int)vecIndex));
+			compiler.AddInstruction(new Instruction(String.Empty, OpCode.arraysize, (int)sizeVar, (int)vecIndex));
 			DataValue idxValue = new I64Value(0);
-			long idxRange = compiler.RequestTempVariable(out name, idxValue.Type, idxValue.Size, 0L, idxValue);
+			long zeroVar = compiler.RequestTempVariable(out name, idxValue.Type, idxValue.Size, 0L, idxValue);
 			// Resets the running index to zero from a zero temporary. This is emitted as an
 			// instruction rather than left to the initial value, so the index is reset each time
 			// execution reaches the loop.
-			compiler.AddInstruction(Instruction.Assign(String.Empty, (int)limitVar, (int)idxRange));
+			compiler.AddInstruction(Instruction.Assign(String.Empty, (int)indexVar, (int)zeroVar));
 			// Loop test: index < size. The address is kept as the back-branch target, so an empty
 			// array skips the body entirely. For example, with size 3 the body runs for index 0, 1
 			// and 2.
-			long loopTestAddress = compiler.AddInstruction(new Instruction(String.Empty, OpCode.lt, (int)testVar, (int)limitVar, (int)iteratorVar));
+			long loopTestAddress = compiler.AddInstruction(new Instruction(String.Empty, OpCode.lt, (int)testVar, (int)indexVar, (int)sizeVar));
 
 			// The target is unknown until the body is emitted, so -1 is used here and patched
 			// below. The instruction object must stay the one added to the compiler for that patch
@@ -184,7 +184,7 @@ using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 			compiler.AddInstruction(branch);
 
 			// compile array index to loop variable assignment
-			compiler.AddInstruction(new Instruction(string.Empty, OpCode.arrayidx, (int)loopVar, (int)vecIndex, (int)limitVar));
+			compiler.AddInstruction(new Instruction(string.Empty, OpCode.arrayidx, (int)loopVar, (int)vecIndex, (int)indexVar));
 
 			// Emits the body between the element load and the increment, so the loop variable
 			// holds the current element throughout the body.
@@ -192,7 +192,7 @@ using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.Properties;
 
 			// Increment and back-branch come after the body. Anything emitted between them and the
 			// patch below would change where the exit lands.
-			compiler.AddInstruction(new Instruction(String.Empty, OpCode.inc, (int)limitVar));
+			compiler.AddInstruction(new Instruction(String.Empty, OpCode.inc, (int)indexVar));
 			compiler.AddInstruction(Instruction.Branch(String.Empty, (int)loopTestAddress));
 
 			// set the address for the early out to the address after the loop

@@ -56,7 +56,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         private static string currentSequenceTimeTag;
         private static string expectedValueArrayTag;
         private static string faultTag;
-        private static string firstTimeStampeOccuredTag;
+        private static string firstTimeStampOccurredTag;
         private static string lastIndexTag;
         private static string maximumValueTag;
         private static string minimumValueTag;
@@ -111,7 +111,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             currentSequenceTimeTag = ResXKeys.RtsCurrentSequenceTimeTag;
             expectedValueArrayTag = ResXKeys.RtsExpectedValueArrayTag;
             faultTag = ResXKeys.RtsFaultTag;
-            firstTimeStampeOccuredTag = ResXKeys.RtsFirstTimeStampOccuredTag;
+            firstTimeStampOccurredTag = ResXKeys.RtsFirstTimeStampOccuredTag;
             lastIndexTag = ResXKeys.RtsLastIndexTag;
             maximumValueTag = ResXKeys.RtsMaximumValueTag;
             minimumValueTag = ResXKeys.RtsMinimumValueTag;
@@ -487,7 +487,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         internal string[] FindAllCalledSubsequenceNames()
         {
             // A set removes duplicates; the order of the returned names is not defined.
-            HashSet<string> possibleSubSeqPaths = new HashSet<string>();
+            HashSet<string> subSequenceNames = new HashSet<string>();
             Queue<BaseNode> nodesToVisitThroughout = new Queue<BaseNode>();
             nodesToVisitThroughout.Enqueue(Code);
             while (nodesToVisitThroughout.Count > 0)
@@ -498,7 +498,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                     Expression e = (Expression)currentNode;
                     if (e.Operation == Operator.SubsequenceCall)
                     {
-                        possibleSubSeqPaths.Add(e.Identifier);
+                        subSequenceNames.Add(e.Identifier);
                     }
                 }
                 foreach (BaseNode childNode in currentNode.Children)
@@ -507,7 +507,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 }
             }
 
-            return possibleSubSeqPaths.ToArray();
+            return subSequenceNames.ToArray();
         }
         
         /// <summary>
@@ -518,7 +518,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
         /// <returns> List of possible full file paths to subsequences</returns>
         internal string[] FindAllCalledSubsequencePaths(Compiler compiler)
         {
-            HashSet<string> possibleSubSeqPaths = new HashSet<string>();
+            HashSet<string> subSequencePaths = new HashSet<string>();
             Dictionary<string, List<string>> aliasMappings = References.GetAliasMappings(compiler);
 
 
@@ -549,11 +549,11 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                         compiler.ReportEvent(CompilationEvent.AmbiguousAlias(this, subSequenceAlias, stringBuilder.ToString()));
                     }
                     // The first mapping for this alias will be the most recent sequence file.
-                    possibleSubSeqPaths.Add(aliasMappings[subSequenceAlias][0]);
+                    subSequencePaths.Add(aliasMappings[subSequenceAlias][0]);
                 }
             }
             
-            return possibleSubSeqPaths.ToArray();            
+            return subSequencePaths.ToArray();            
         }
 
         internal override void AllocateData(Compiler compiler)
@@ -674,7 +674,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
         private static string GetTimeStampOccurredTag (string channelName)
         {
-            return channelName + firstTimeStampeOccuredTag;
+            return channelName + firstTimeStampOccurredTag;
         }
         
         private static string CreateLessThanComparisonToken(string variable1, string variable2)
@@ -790,7 +790,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             timeCheckWhileLoop.AddStatement(CreateIncrementVariableExpression(GetCurrentIndexLocalVariableTag(checkTag)));
             wl.AddStatement(timeCheckWhileLoop);
 
-            Block internalElseBlock = new Block();
+            Block ifBlock = new Block();
             // The tolerance band runs from expected - negative tolerance to expected + positive
             // tolerance, both inclusive. With expected 5.0, negative 0.5 and positive 1.0, values
             // from 4.5 to 6.0 pass.
@@ -798,12 +798,12 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 GetMaximumValueTag(checkChannelInfo.ChannelNameValidIdentifier),
                 CreateArrayIndexToken(GetExpectedValueArrayTag(checkChannelInfo.ChannelNameValidIdentifier), GetCurrentIndexLocalVariableTag(checkTag)) + " + "
                 + GetPositiveToleranceTag(checkChannelInfo.ChannelNameValidIdentifier));
-            internalElseBlock.AddStatement(maximumValueOfChannelExpression);
+            ifBlock.AddStatement(maximumValueOfChannelExpression);
             Expression minimumValueOfChannelExpression = CreateAssignmentExpression(
                 GetMinimumValueTag(checkChannelInfo.ChannelNameValidIdentifier),
                 CreateArrayIndexToken(GetExpectedValueArrayTag(checkChannelInfo.ChannelNameValidIdentifier), GetCurrentIndexLocalVariableTag(checkTag)) + " - "
                 + GetNegativeToleranceTag(checkChannelInfo.ChannelNameValidIdentifier));
-            internalElseBlock.AddStatement(minimumValueOfChannelExpression);
+            ifBlock.AddStatement(minimumValueOfChannelExpression);
             Expression channelWithinTolerance = CreateAssignmentExpression(
                 GetCheckResultValueTag(checkChannelInfo.ChannelNameValidIdentifier),
                 CreateBooleanAndExpression(
@@ -811,7 +811,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                     GetMaximumValueTag(checkChannelInfo.ChannelNameValidIdentifier)),
                     CreateGreaterThanOrEqualToComparisonToken(GetCheckChannelValueTag(checkChannelInfo.ChannelNameValidIdentifier),
                     GetMinimumValueTag(checkChannelInfo.ChannelNameValidIdentifier))).ToString());
-            internalElseBlock.AddStatement(channelWithinTolerance);
+            ifBlock.AddStatement(channelWithinTolerance);
 
             Block elseBlock = new Block();
             elseBlock.AddStatement(CreateAssignmentExpression(
@@ -819,7 +819,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             // Before the first timestamp (index -1), the channel result is forced to true, so the
             // waiting period never fails the check.
             IfElse ie = new IfElse(new Expression(CreateGreaterThanOrEqualToComparisonToken(
-                GetCurrentIndexLocalVariableTag(checkTag), "0")), internalElseBlock, elseBlock);
+                GetCurrentIndexLocalVariableTag(checkTag), "0")), ifBlock, elseBlock);
             wl.AddStatement(ie);
 
             // Pass is ANDed with each result, so one failing sample keeps the return value false
@@ -840,20 +840,20 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             wl.AddStatement(CreateAssignmentExpression(GetCurrentSequenceTimeLocalVariableTag(stimulusFaultLoopTag), seqtimeusFunctionCallTag + " - " + initialSequenceTimeTag));
             // Same catch-up rule as the check loop. Several samples can be skipped in one pass if
             // the loop runs late, and only the newest due sample is applied.
-            WhileLoop wllevel2 = new WhileLoop(CreateBooleanAndExpression(CreateLessThanComparisonToken(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag), GetLastIndexLocalVariableTag(stimulusFaultLoopTag)),
+            WhileLoop timeCheckWhileLoop = new WhileLoop(CreateBooleanAndExpression(CreateLessThanComparisonToken(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag), GetLastIndexLocalVariableTag(stimulusFaultLoopTag)),
                 CreateGreaterThanOrEqualToComparisonToken(GetCurrentSequenceTimeLocalVariableTag(stimulusFaultLoopTag), 
                 // current index + 1 bounded by last value
                 CreateArrayIndexToken(GetTimeStampArrayTag(stimulusFaultLoopTag), "min(" + GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag) + " + 1, " + GetLastIndexLocalVariableTag(stimulusFaultLoopTag) + ")"))),false);
-            wllevel2.AddStatement(CreateIncrementVariableExpression(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag)));
-            wl.AddStatement(wllevel2);
+            timeCheckWhileLoop.AddStatement(CreateIncrementVariableExpression(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag)));
+            wl.AddStatement(timeCheckWhileLoop);
 
-            Block fIteBlock = new Block();
+            Block ifBlock = new Block();
             IfElse ifElseBlock;
             // Every stimulus channel is written from the same current index, which keeps them in
             // step on the shared timeline.
             for (int loop = 0; loop < stimulusChannels.Count; ++loop)
             {
-                fIteBlock.AddStatement(CreateAssignmentExpression(
+                ifBlock.AddStatement(CreateAssignmentExpression(
                     // Assigns each stimulus value to the corresponding variable name
                     stimulusChannels[loop].ChannelNameValidIdentifier,                    
                     CreateArrayIndexToken(GetValueArrayTag(stimulusChannels[loop].ChannelNameValidIdentifier), GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag))));
@@ -869,12 +869,12 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
                 // when false, the fault is cleared. A fault is therefore re-issued on every pass
                 // where its state is true.
                 IfElse innerFaultIfElseBlock = new IfElse(new Expression(CreateArrayIndexToken(GetFaultValueStateTag(faultChannels[loop].ChannelNameValidIdentifier), GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag))), faultIfBlock, faultElseBlock);
-                fIteBlock.AddStatement(innerFaultIfElseBlock);
+                ifBlock.AddStatement(innerFaultIfElseBlock);
             }
 
             // The else block is empty. Before the first timestamp, the channels are left
             // untouched.
-            ifElseBlock = new IfElse(new Expression(CreateGreaterThanOrEqualToComparisonToken(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag), "0")), fIteBlock, new Block());
+            ifElseBlock = new IfElse(new Expression(CreateGreaterThanOrEqualToComparisonToken(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag), "0")), ifBlock, new Block());
             wl.AddStatement(ifElseBlock);
 
             wl.AddStatement(CreateAssignmentExpression(GetLoopCompleteLocalVariableTag(stimulusFaultLoopTag), CreateEqualityTestToken(GetCurrentIndexLocalVariableTag(stimulusFaultLoopTag), GetLastIndexLocalVariableTag(stimulusFaultLoopTag))));

@@ -81,7 +81,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             DataSpaceIndexEntry entry;
             // The back branch at the end targets the instruction count taken just before this
             // expression, so every iteration re-evaluates the whole test.
-            long clusterIndex = LoopTest.CompileExpression(compiler, Compiler.TestVariableName, out entry);
+            long testIndex = LoopTest.CompileExpression(compiler, Compiler.TestVariableName, out entry);
             // The test must compile to a Boolean, and an entry with the array flag set is also
             // rejected. Either case is reported as a compilation event, but code generation still
             // continues.
@@ -90,7 +90,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             }
 
             // If expression evaluates to false, jump to end of loop body
-            Instruction loopTestJump = Instruction.BranchIfNot(String.Empty, -1, (int)clusterIndex) ;
+            Instruction loopTestJump = Instruction.BranchIfNot(String.Empty, -1, (int)testIndex) ;
             // The jump is added with target -1 before the body exists. Its operand1 is patched
             // after the back branch, so a false test lands on the first instruction after the
             // loop.

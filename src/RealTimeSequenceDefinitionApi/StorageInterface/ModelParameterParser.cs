@@ -247,7 +247,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
             if (this.m_internalState == MPPInternalState.Constructed)
             {
                 // handle recursive commands
-                this.AddSubcripts();
+                this.AddSubscripts();
 
                 // handle invalid identifiers
                 this.AutoSubstituteForInvalidIdentifiers();
@@ -362,7 +362,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
                 this.m_paramData = paramData;
 
                 // handle invalid identifiers (unsubstitution)
-                this.UnSubstititueForInvalidIdentifiers();
+                this.UnsubstituteForInvalidIdentifiers();
 
                 this.m_internalState = MPPInternalState.Parsed;
             }
@@ -577,7 +577,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
             }
         }
 
-        private void AddSubcripts()
+        private void AddSubscripts()
         {
             if (this.m_paramNames.IndexOf(ModelParameterParser.RecursiveFileCommand) != -1)
             {
@@ -619,7 +619,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
 
                         // The included file expands its own includes before its rows are spliced
                         // in, with its call stack carrying this file's chain.
-                        subParameterFile.AddSubcripts();
+                        subParameterFile.AddSubscripts();
 
                         //copy all the other data in before recursive command
                         for (int j = subIndex + 1; j < i; j++)
@@ -740,7 +740,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.StorageInt
         /// their original declaration. This is done so that parameter names can be
         /// validated against what is on the target.
         /// </summary>
-        private void UnSubstititueForInvalidIdentifiers()
+        private void UnsubstituteForInvalidIdentifiers()
         {
             // Restores the braced names with their braces removed, so the names matched on the
             // target carry no braces.

@@ -71,10 +71,10 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi.ZipDistrib
                     {
                         Stream partStream = part.GetStream();
                         byte[] buffer = new byte[4096];
-                        int bytesWritten = 0;
-                        while ((bytesWritten = fileStream.Read(buffer, 0, 4096)) > 0)
+                        int bytesRead = 0;
+                        while ((bytesRead = fileStream.Read(buffer, 0, 4096)) > 0)
                         {
-                            partStream.Write(buffer, 0, bytesWritten);
+                            partStream.Write(buffer, 0, bytesRead);
                         }
                     }
                     package.CreateRelationship(part.Uri, TargetMode.Internal, relationshipType);
