@@ -97,8 +97,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
 
             // A missing task is reported, and compilation still continues with an offset target of
             // 0.
-            TaskInfo find_result = compiler.FindTaskByName(TaskName);
-            if (find_result == null)
+            TaskInfo targetTask = compiler.FindTaskByName(TaskName);
+            if (targetTask == null)
             {
                 compiler.ReportEvent(CompilationEvent.TaskDoesNotExist(this, TaskName));
             }
@@ -106,7 +106,7 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             // The target is encoded relative to the current task. For example, a found task at
             // offset 40 compiled from offset 10 gives 30.
             compiler.AddInstruction(Instruction.StopTask(String.Empty,
-                ((find_result == null) ? 0 : (int)find_result.Offset) - (int)compiler.CurrentTaskOffset));
+                ((targetTask == null) ? 0 : (int)targetTask.Offset) - (int)compiler.CurrentTaskOffset));
 
             compiler.PopChild();
         }
