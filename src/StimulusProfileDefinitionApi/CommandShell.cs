@@ -291,7 +291,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                         {
                             // Timeout and failure use distinct error codes so the report can tell
                             // them apart.
-                            result = new Error(4294967220u, Resources.CommandShellWaitOnCompleteTimedOut);
+                            result = new Error(unchecked((uint)CompilationEventCode.CommandShellWaitOnCompleteTimedOut), Resources.CommandShellWaitOnCompleteTimedOut);
                         }
                         else
                         {
@@ -316,7 +316,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             {
                 // Any exception from starting or reading the process becomes a failed result
                 // instead of propagating out of the step.
-                result = new Error(4294967225u, ex.Message, Resources.CommandShellCommandFailed);
+                result = new Error(unchecked((uint)CompilationEventCode.UndefinedCommandShellCommand), ex.Message, Resources.CommandShellCommandFailed);
             }
             finally
             {

@@ -39,8 +39,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         public FTPBase() : 
                 base()
         {
-            this.Timeout = ((uint)(180));
-            this.BufferLength = ((uint)(1024));
+            this.Timeout = 180;
+            this.BufferLength = 1024;
         }
         
         /// <summary>

@@ -228,7 +228,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             }
             catch (System.Exception ex)
             {
-                error = new Error(((uint)(4294967247)), ex.Message, RealTimeSequenceDefinitionApi.Properties.Resources.FTPFailed);
+                error = new Error(unchecked((uint)CompilationEventCode.FTPFailed), ex.Message, RealTimeSequenceDefinitionApi.Properties.Resources.FTPFailed);
             }
             finally
             {

@@ -33,7 +33,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         public LaunchNIVeriStand() : 
                 base()
         {
-            this.Timeout = ((uint)(180));
+            this.Timeout = 180;
             this.commandShell = new CommandShell();
             this.commandShell.FileName = PathUtilities.Combine(DirectoryUtilities.InstallationDirectory, "VeriStand Project Explorer.exe");
             this.commandShell.HideCommandShellWindow = true;

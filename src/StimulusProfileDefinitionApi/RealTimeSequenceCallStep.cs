@@ -172,19 +172,18 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
     }
 
     /// <summary>
-    /// State 0 is handled as the configuration being undeployed: the step is completed once with an
-    /// error result. Clearing session under the lock keeps a second report from this handler from
+    /// The undeployed state ends the step: it is completed once with an error result. Clearing session under the lock keeps a second report from this handler from
     /// happening.
     /// </summary>
     void wksp_OnSystemStateChange(byte state)
     {
-      if (state == 0)
+      if (state == (byte)NativeSystemState.Undeployed)
       {
         lock (this.sessionLock)
         {
           if (this.session != null)
           {
-            Test resultAtml = new Test(new Error((ErrorCode)(-307654), String.Empty, Resources.ConfigurationNotDeployedErrorMessage));
+            Test resultAtml = new Test(new Error(ErrorCode.ConfigurationNotDeployedError, String.Empty, Resources.ConfigurationNotDeployedErrorMessage));
             StoreResultData(resultAtml, this.startTime, DateTime.Now);
             OnExecuteStepCompleted(resultAtml);
             // The step is complete: a later completion of the sequence must not complete it again.

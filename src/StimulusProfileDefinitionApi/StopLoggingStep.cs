@@ -42,7 +42,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// For Serialization only.
         /// </summary>
         public StopLoggingStep()
-            : this("Log Configuration")
+            : this(K_defaultConfiguration)
         {
         }
 
