@@ -3,7 +3,6 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
     using System;
     using ClientAPI;
     using NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi;
-    using std = global::System;
     
     /// <summary>
     /// Represents an action step that closes any open VeriStand workspaces.
@@ -34,7 +33,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
           base.ExecuteStep(context);
 
           //check the time now
-          std::DateTime now = System.DateTime.Now;
+          DateTime now = DateTime.Now;
           
           //Create factory to check to see if the project is resolved
           Factory factory = new Factory();

@@ -153,8 +153,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             le.Item = b;
             le.comparator = invert ? EqualityComparisonOperator.NotEqualTo : EqualityComparisonOperator.EqualTo;
 
-            Limit l = new Limit() { Item = le };
-            return l;
+            return new Limit() { Item = le };
         }
     }
 }

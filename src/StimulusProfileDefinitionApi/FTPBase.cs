@@ -386,10 +386,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             if (!string.IsNullOrEmpty(filter))
             {
                 List<string> filteredItems = new List<string>();
-                string[] arrayValue = source;
-                for (int i = 0; (i < arrayValue.Length); i = (i + 1))
+                for (int i = 0; (i < source.Length); i = (i + 1))
                 {
-                    string item = arrayValue[i];
+                    string item = source[i];
                     if (System.Text.RegularExpressions.Regex.IsMatch(item, filter, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                     {
                         filteredItems.Add(item);

@@ -155,10 +155,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 }
                 string resultFilePath;
                 string location;
-                string[] arrayValue = filesPath;
-                for (int i = 0; (i < arrayValue.Length); i = (i + 1))
+                for (int i = 0; (i < filesPath.Length); i = (i + 1))
                 {
-                    string file = arrayValue[i];
+                    string file = filesPath[i];
                     resultFilePath = file;
                     location = file;
                     // A single-file URL keeps only its last segment as the local name.

@@ -168,10 +168,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 string resultFilePath;
                 bool doUpload;
                 bool fileExists;
-                string[] arrayValue = filesPath;
-                for (int i = 0; (i < arrayValue.Length); i = (i + 1))
+                for (int i = 0; (i < filesPath.Length); i = (i + 1))
                 {
-                    string file = arrayValue[i];
+                    string file = filesPath[i];
                     resultFilePath = Path.GetFileName(file);
                     doUpload = true;
                     fileExists = false;

@@ -1,7 +1,5 @@
 namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 {
-    using std = global::System;
-    
     /// <summary>
     /// Represents a set of Actions to be completed before the test sequence is executed.
     /// </summary>
