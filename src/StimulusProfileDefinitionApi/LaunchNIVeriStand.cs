@@ -102,19 +102,19 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 // Polls every 500 ms. With Timeout 180 the loop ends after about 360 tries when it
                 // cannot connect. Sleep time alone is counted, not the time each connection
                 // attempt takes.
-                int connectTry = 500;
+                int retryInterval = 500;
                 while (retryConnecting)
                 {
                     try
                     {
-                        System.Threading.Thread.Sleep(connectTry);
+                        System.Threading.Thread.Sleep(retryInterval);
                         clientAPIFactory.GetIWorkspace2();
                         isLaunched = true;
                     }
                     catch
                     {
                     }
-                    timeElapsed = (timeElapsed + connectTry);
+                    timeElapsed = (timeElapsed + retryInterval);
                     retryConnecting = (isLaunched == false) && (((uint)(timeElapsed / 1000)) < this.Timeout);
                 }
             }

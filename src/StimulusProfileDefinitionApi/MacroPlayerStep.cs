@@ -146,7 +146,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 
             test.Parameters = new Parameter[1]
             {
-                new Parameter() { ID = Id + ".MacroFile", name = "Macro File", Reference=new Document(@filePath)}
+                new Parameter() { ID = Id + ".MacroFile", name = "Macro File", Reference=new Document(filePath)}
             };
 
             StoreResultData(test, startTime, DateTime.Now);
@@ -267,7 +267,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         internal override void OnSerializing()
         {
             // Convert system-oriented paths to symbolic paths.
-            filePath = DirectoryUtilities.GetSymbolicPath(@filePath, Path.GetDirectoryName(this.Root.FilePath), SpecialDirectories.SavedDataDirectory);
+            filePath = DirectoryUtilities.GetSymbolicPath(filePath, Path.GetDirectoryName(this.Root.FilePath), SpecialDirectories.SavedDataDirectory);
             base.OnSerializing();
         }
 
@@ -277,7 +277,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             string _absolutePath;
             // The return value is ignored, so if resolution fails filePath takes whatever value
             // TryGetFullPath writes to the out parameter.
-            DirectoryUtilities.TryGetFullPath(@filePath, Path.GetDirectoryName(this.Root.FilePath), out _absolutePath);
+            DirectoryUtilities.TryGetFullPath(filePath, Path.GetDirectoryName(this.Root.FilePath), out _absolutePath);
             filePath = _absolutePath;
             base.OnSerialized();
         }
@@ -286,7 +286,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         {
             // convert the symbolic path back to an absolute path relative to the base directory.
             string _absolutePath;
-            DirectoryUtilities.TryGetFullPath(@filePath, Path.GetDirectoryName(this.Root.FilePath), out _absolutePath);
+            DirectoryUtilities.TryGetFullPath(filePath, Path.GetDirectoryName(this.Root.FilePath), out _absolutePath);
             filePath = _absolutePath;
             base.OnDeserialized();
         }

@@ -66,17 +66,17 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 
                 // Both comparisons are done once; a value equal to a limit counts as in bounds,
                 // e.g. 0 and 100 both pass Inbounds with the default 0..100 range.
-                int _comp = _scalarValue.CompareTo(highLimit);
-                int _comp2 = _scalarValue.CompareTo(lowLimit);
+                int _highComparison = _scalarValue.CompareTo(highLimit);
+                int _lowComparison = _scalarValue.CompareTo(lowLimit);
                 switch (checkType)
                 {
                     case BoundsCheckType.Inbounds:
-                        _result = (_comp <= 0) && (_comp2 >= 0);
+                        _result = (_highComparison <= 0) && (_lowComparison >= 0);
                         break;
                     case BoundsCheckType.OutOfBounds:
                         // OutOfBounds is the exact complement of Inbounds, so a value equal to a
                         // limit fails it.
-                        _result = (_comp > 0) || (_comp2 < 0);
+                        _result = (_highComparison > 0) || (_lowComparison < 0);
                         break;
                 }
             }

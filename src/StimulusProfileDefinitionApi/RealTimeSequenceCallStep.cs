@@ -143,7 +143,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       this.wksp.OnSystemStateChange += wksp_OnSystemStateChange;
       SequenceCallInfo sequenceCall = this.CreateSequenceCallInfo(context);
       session = fac.GetIStimulusProfileSession(context.Gateway, StepName, new SequenceCallInfo[] { sequenceCall }, Description);
-      session.get_Sequence(session.SequenceNames[0]).SequenceComplete += OnSequenceComplete;
+      session.GetSequence(session.SequenceNames[0]).SequenceComplete += OnSequenceComplete;
     }
 
     internal SequenceCallInfo CreateSequenceCallInfo(TestExecutionContext context)
@@ -187,7 +187,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             StoreResultData(resultAtml, this.startTime, DateTime.Now);
             OnExecuteStepCompleted(resultAtml);
             // The step is complete: a later completion of the sequence must not complete it again.
-            this.session.get_Sequence(this.session.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
+            this.session.GetSequence(this.session.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
             this.wksp.OnSystemStateChange -= wksp_OnSystemStateChange;
             this.session = null;
           }
@@ -238,7 +238,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       }
       if (openSession != null)
       {
-        openSession.get_Sequence(openSession.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
+        openSession.GetSequence(openSession.SequenceNames[0]).SequenceComplete -= OnSequenceComplete;
         this.wksp.OnSystemStateChange -= wksp_OnSystemStateChange;
         if (openSession.Deployed == true)
         {
@@ -718,7 +718,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
       base.OnDeserialized();
     }
 
-    #region Revised Methods
+    #region Parameter Assignment Children
     /// <summary>
     /// Returning false leaves no child protected from removal.
     /// </summary>

@@ -497,8 +497,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
 
             // The resolved path is what gets recorded for StopLoggingStep to download into, not
             // the raw FilePath.
-            string resultfile = GenerateBaseFilePath(filePath, context.ResultsDirectory, timestamp);
-            TdmsLogFile logFile = new TdmsLogFile(resultfile, (replaceFile ? FileConflictOperation.ReplaceFile : FileConflictOperation.AppendToFile));
+            string logFilePath = GenerateBaseFilePath(filePath, context.ResultsDirectory, timestamp);
+            TdmsLogFile logFile = new TdmsLogFile(logFilePath, (replaceFile ? FileConflictOperation.ReplaceFile : FileConflictOperation.AppendToFile));
             logFile.Description = Description;
 
             foreach (LogChannelGroup cg in ChannelGroups)
@@ -518,9 +518,9 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             logFile.AddProperty(PROP_RESULTFILE, TdmsPropertyDataType.String, context.ResultFilePath);
             logFile.AddProperty(PROP_UUT, TdmsPropertyDataType.String, context.UUTSerialNumber);
             // Assumes the tree root is a StimulusProfile; the cast throws otherwise.
-            StimulusProfile sequence = (StimulusProfile)Root;
-            logFile.AddProperty(PROP_TESTPROJ, TdmsPropertyDataType.String, sequence.FilePath);
-            logFile.AddProperty(PROP_TESTPROJVER, TdmsPropertyDataType.String, sequence.Version.ToString());
+            StimulusProfile profile = (StimulusProfile)Root;
+            logFile.AddProperty(PROP_TESTPROJ, TdmsPropertyDataType.String, profile.FilePath);
+            logFile.AddProperty(PROP_TESTPROJVER, TdmsPropertyDataType.String, profile.Version.ToString());
 
             // Create the DataLoggingSpecification
             DataLoggingSpecification dls = new DataLoggingSpecification(logFile);
@@ -596,17 +596,17 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             Factory f = new Factory();
             IDataLogging idl = f.GetIDataLogging(context.Gateway);
             // A failure here is not thrown; it goes into the result payload.
-            Error IError = idl.StartDataLoggingSession(configurationName, dls);
+            Error error = idl.StartDataLoggingSession(configurationName, dls);
             // Create the atml.Test to return.
-            Atml.Test resultPayload = new Atml.Test(IError);
+            Atml.Test resultPayload = new Atml.Test(error);
             StoreResultData(resultPayload, timeStart, DateTime.Now);
 
-            if (!IError)
+            if (!error)
             {
                 // Recorded only on success, so StopLoggingStep can tell a started session apart. A
                 // second start with the same name while one is still registered throws from the
                 // dictionary.
-                context.AddLogConfiguration(configurationName, resultfile);
+                context.AddLogConfiguration(configurationName, logFilePath);
             }
 
             // Create a parameter for the name of the log file that was created
@@ -615,7 +615,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             resultPayload.Parameters[0].ID = Id + ".LogFile";
             resultPayload.Parameters[0].name = "Log File";
             // Reports the rooted path that was used.
-            resultPayload.Parameters[0].Reference = new Atml.Document(resultfile);
+            resultPayload.Parameters[0].Reference = new Atml.Document(logFilePath);
             OnExecuteStepCompleted(resultPayload);
         }
 

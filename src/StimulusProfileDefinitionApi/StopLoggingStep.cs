@@ -107,7 +107,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             Factory f = new Factory();
             IDataLogging iDl = f.GetIDataLogging(context.Gateway);
             string[] tempFilePaths;
-            Error IError;
+            Error error;
             Atml.Test resultPayload;
 
             if (context.IsGatewayRemote)
@@ -115,8 +115,8 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                 // This is remote mode that supports segmenting so we must stop the data logging session
                 // and stream the files off to the host because this implementation technically changes
                 // its paths at runtime on the RT target.
-                IError = iDl.StopDataLoggingSession(configurationName, false, out tempFilePaths);
-                if (!IError.IsError)
+                error = iDl.StopDataLoggingSession(configurationName, false, out tempFilePaths);
+                if (!error.IsError)
                 {
                     string destinationFileName;
                     // The local folder comes from the path recorded by the matching
@@ -126,7 +126,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                         string downloadFolder = Path.GetDirectoryName(destinationFileName);
                         Error[] individualFileErrors;
                         //Download the log file(s)
-                        IError = iDl.DownloadLogFiles(configurationName, tempFilePaths, downloadFolder, out individualFileErrors);
+                        error = iDl.DownloadLogFiles(configurationName, tempFilePaths, downloadFolder, out individualFileErrors);
 
                         // Fix up the file path for each file to get the local path of the downloaded file, and
                         // combine the individual file errors into the overall error.
@@ -137,24 +137,24 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
                             tempFilePaths[i] = Path.Combine(downloadFolder, Path.GetFileName(tempFilePaths[i]));
                             // The individual errors are merged in, so a single failed file marks
                             // the whole step as failed.
-                            IError |= individualFileErrors[i];
+                            error |= individualFileErrors[i];
                         }
                     }
                     else
                     {
-                        IError = new Error(K_configurationDoesNotExist, configurationName);
+                        error = new Error(K_configurationDoesNotExist, configurationName);
                     }
                 }
 
                 // Lastly clear the DL session so it can be used again later.
-                IError |= iDl.ClearDataLoggingSession(configurationName);
+                error |= iDl.ClearDataLoggingSession(configurationName);
             }
             else
             {
                 // This is local mode or integrated mode (no need to download) so we just need to stop the session.
-                IError = iDl.StopDataLoggingSession(configurationName, out tempFilePaths);
+                error = iDl.StopDataLoggingSession(configurationName, out tempFilePaths);
             }
-            resultPayload = new Atml.Test(IError);
+            resultPayload = new Atml.Test(error);
 
             // Assumes the stop call always sets tempFilePaths, even on failure.
             if (tempFilePaths.Any())
@@ -174,7 +174,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
             }
 
             StoreResultData(resultPayload, timeStart, DateTime.Now);
-            if (!IError)
+            if (!error)
             {
                 // Unregistered only on success, so a failed stop leaves the entry, and a later
                 // start with the same name would then throw.

@@ -71,7 +71,7 @@ namespace NationalInstruments.VeriStand.StimulusProfileDefinitionApi
         /// </summary>
         public UpdateModelParametersFromFile()
         {
-            Uid = NationalInstruments.VeriStand.Internal.ResXKeys.UpadeModelParameterFromFile;
+            Uid = NationalInstruments.VeriStand.Internal.ResXKeys.UpdateModelParametersFromFile;
             // Default target; the setter refuses null or empty values, so a target is always set.
             this.Target = "Controller";
             this.delimiter = '\t';

@@ -95,7 +95,6 @@ namespace NationalInstruments.VeriStand.ClientAPI
         string[] SequenceNames { get; }
         bool Deployed { get; }
         event DOnSessionComplete SessionComplete;
-        ISequenceControl get_Sequence(string name);
         ISequenceControl GetSequence(string name);
         Error Deploy(bool run, out string sessionId);
         Error Undeploy();
@@ -160,11 +159,6 @@ namespace NationalInstruments.VeriStand.ClientAPI
         public bool Deployed { get; private set; }
 
         public event DOnSessionComplete SessionComplete;
-
-        public ISequenceControl get_Sequence(string name)
-        {
-            return GetSequence(name);
-        }
 
         public ISequenceControl GetSequence(string name)
         {

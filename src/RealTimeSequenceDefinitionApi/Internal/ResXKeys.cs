@@ -58,7 +58,7 @@ namespace NationalInstruments.VeriStand.Internal
         public const string StopTask = "StopTask";
         public const string Switch = "Switch";
         public const string Task = "Task";
-        public const string UpadeModelParameterFromFile = "UpadeModelParameterFromFile";
+        public const string UpdateModelParametersFromFile = "UpadeModelParameterFromFile";
         public const string Variables = "Variables";
         public const string WhileLoop = "WhileLoop";
         public const string Yield = "Yield";
