@@ -97,8 +97,8 @@ namespace NationalInstruments.VeriStand.RealTimeSequenceDefinitionApi
             var type = DefaultValue.Type == DataType.Array ? (DefaultValue as DataValueArray).ChildType : DefaultValue.Type;
             var flags = DefaultValue.Type == DataType.Array ? Compiler.FlagArray | Compiler.FlagInlineArray : 0L;
             
-            // The read-only flag marks an imported array; Compile reads it back to skip the default
-            // assignment.
+            // The read-only flag marks an imported array; Compile reads it back to skip the
+            // default assignment.
             if (DefaultValue is ImportedDoubleValueArray)
                 flags |= Compiler.FlagReadOnly;
 
